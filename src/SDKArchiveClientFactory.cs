@@ -24,7 +24,7 @@ namespace Dralalio.SDK
                 return (CUserContext.Result)ErrorCodes.InvalidFactoryID;
             }
 
-            CSystemContext sysContext = new Context.CSystemContext();
+            CSystemContext sysContext = new Dralalio.Context.CSystemContext();
             CUserContext arcContext = new CUserContext();
             // Login runs against a fresh system context on every call, so two calls yield two
             // independent user contexts.

@@ -31,7 +31,7 @@ namespace Dralalio.SDK
             }
 
             // The connection string for Open is taken later from this system context.
-            _sysContext = new Context.CSystemContext(false);
+            _sysContext = new Dralalio.Context.CSystemContext(false);
         }
 
         /// <summary>

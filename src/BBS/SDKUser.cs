@@ -388,22 +388,22 @@ namespace Dralalio.SDK.BBS
 
             switch (_sysContext.Data.Fibu)
             {
-                case Context.FIBU.Wintares:
+                case Dralalio.Context.FIBU.Wintares:
                     oListOrdner.Add("MANDANTEN:" + nMandNr.ToString("00000000") + ":EINGANGSRECHNUNGEN");
                     oListOrdner.Add("MANDANTEN:" + nMandNr.ToString("00000000") + ":AUSGANGSRECHNUNGEN");
                     break;
 
-                case Context.FIBU.Diamant:
-                case Context.FIBU.ADV_Office:
-                case Context.FIBU.MBS_Office:
-                case Context.FIBU.Winrent:
-                case Context.FIBU.Healthcare:
-                case Context.FIBU.LIS:
-                case Context.FIBU.FuerFibu:
+                case Dralalio.Context.FIBU.Diamant:
+                case Dralalio.Context.FIBU.ADV_Office:
+                case Dralalio.Context.FIBU.MBS_Office:
+                case Dralalio.Context.FIBU.Winrent:
+                case Dralalio.Context.FIBU.Healthcare:
+                case Dralalio.Context.FIBU.LIS:
+                case Dralalio.Context.FIBU.FuerFibu:
                     oListOrdner.Add("MANDANTEN:" + nMandNr.ToString("00000000") + ":RECHNUNGEN");
                     break;
 
-                case Context.FIBU.Keine:
+                case Dralalio.Context.FIBU.Keine:
                     // Keine Aktion.
                     break;
             }

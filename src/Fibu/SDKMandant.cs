@@ -109,7 +109,7 @@ namespace Dralalio.SDK.Fibu
                     {
                         // Under KANBU a client gets two invoice folders, incoming and outgoing;
                         // every other Fibu gets a single "Rechnungen" folder.
-                        if (_sysContext.Data.Fibu == Context.FIBU.KANBU)
+                        if (_sysContext.Data.Fibu == Dralalio.Context.FIBU.KANBU)
                         {
                             newMandFolder = UAManagement.Archiv.Ordner.CreateMandantFolder(null, nMandNr, nGes, "Eingangsrechnungen",
                                                                                             _sysContext.Data.Fibu, _sysContext.Data.DBContext.DbType, _odbcConnection);

@@ -1,0 +1,73 @@
+-- Archive database (PostgreSQL): the tables and columns that the SDK and the replacement
+-- management classes read and write. Names are unquoted, so the SDK's upper-case SQL matches.
+
+-- Clients (Mandanten)
+CREATE TABLE MANDANTEN (
+    MANDANTENNR integer NOT NULL,
+    KANZLEI integer NOT NULL DEFAULT 0,
+    FIBU integer NOT NULL,
+    BESCHR varchar(80),
+    STRASSE varchar(80),
+    PLZ varchar(10),
+    ORT varchar(80),
+    USTID varchar(20),
+    STEUERNR varchar(20),
+    PRIMARY KEY (MANDANTENNR, KANZLEI, FIBU)
+);
+
+CREATE TABLE MANDANTENRECHTE (
+    KUERZEL varchar(10) NOT NULL,
+    MANDANT integer NOT NULL,
+    KANZLEI integer NOT NULL DEFAULT 0,
+    FIBU integer NOT NULL
+);
+
+CREATE TABLE MAND_BANKKONTEN (
+    MANDNR integer NOT NULL,
+    KANZLEI integer NOT NULL DEFAULT 0,
+    BETRIEBNR integer NOT NULL DEFAULT 0,
+    FIBU integer NOT NULL,
+    IBAN varchar(34)
+);
+
+CREATE TABLE SYS_MAND_PREF (
+    MANDANT integer NOT NULL,
+    KANZLEI integer NOT NULL DEFAULT 0,
+    NAME varchar(60),
+    WERT varchar(255)
+);
+
+-- Users and groups
+CREATE TABLE BENUTZER (
+    KUERZEL varchar(10) PRIMARY KEY,
+    NAME varchar(80),
+    FIBUUSER varchar(80),
+    FIBUPWD varchar(255)
+);
+
+-- Archives and folders
+CREATE TABLE ORDNER (
+    ARO varchar(62) PRIMARY KEY,
+    ANAME varchar(3) NOT NULL
+);
+
+CREATE TABLE SYS_SUCHTAB (
+    DOCUID varchar(40) PRIMARY KEY,
+    ARO varchar(62) NOT NULL
+);
+
+-- Document index and ZUGFeRD import
+CREATE TABLE SYS_ZUGFERD_XMLS (
+    ID varchar(40) PRIMARY KEY,
+    XMLFILENAME varchar(255),
+    DATA text,
+    HEFT_ID varchar(40)
+);
+
+CREATE TABLE LIEFERANTEN (
+    MANDNR integer NOT NULL,
+    KANZLEI integer NOT NULL DEFAULT 0,
+    BETRIEBNR integer NOT NULL DEFAULT 0,
+    NR bigint NOT NULL,
+    BEZEICHNUNG varchar(80)
+);

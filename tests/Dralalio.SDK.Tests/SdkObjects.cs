@@ -1,0 +1,30 @@
+using System.Reflection;
+using System.Runtime.Serialization;
+using Dralalio.Context;
+using Dralalio.SDK;
+using Xunit;
+
+namespace Dralalio.SDK.Tests
+{
+    /// <summary>
+    /// Creates SDK objects behind the vendor-ID check: no vendor ID passes it, so the object is
+    /// created without its constructor and given what the base constructor sets.
+    /// </summary>
+    internal static class SdkObjects
+    {
+        public static T Create<T>() where T : UASDKStammBase
+        {
+            T sdkObject = (T)FormatterServices.GetUninitializedObject(typeof(T));
+            typeof(UASDKStammBase).GetField("_sysContext", BindingFlags.NonPublic | BindingFlags.Instance)
+                                  .SetValue(sdkObject, new CSystemContext(false));
+            return sdkObject;
+        }
+
+        public static T Open<T>() where T : UASDKStammBase
+        {
+            T sdkObject = Create<T>();
+            Assert.True(sdkObject.Open());
+            return sdkObject;
+        }
+    }
+}
