@@ -15,6 +15,7 @@ CREATE TABLE MANDANTEN (
     PRIMARY KEY (MANDANTENNR, KANZLEI, FIBU)
 );
 
+-- A user's access to a client.
 CREATE TABLE MANDANTENRECHTE (
     KUERZEL varchar(10) NOT NULL,
     MANDANT integer NOT NULL,
@@ -45,10 +46,34 @@ CREATE TABLE BENUTZER (
     FIBUPWD varchar(255)
 );
 
+INSERT INTO BENUTZER (KUERZEL, NAME) VALUES ('SU', 'Admin');
+
+CREATE TABLE GRUPPEN (
+    NAME varchar(40) PRIMARY KEY
+);
+
+CREATE TABLE GRUPPEN_BENUTZER (
+    GRUPPE varchar(40) NOT NULL REFERENCES GRUPPEN (NAME),
+    KUERZEL varchar(10) NOT NULL REFERENCES BENUTZER (KUERZEL),
+    PRIMARY KEY (GRUPPE, KUERZEL)
+);
+
+-- Rights on a folder, for a group (GRUPPE) or a single user (KUERZEL).
+CREATE TABLE ORDNERRECHTE (
+    ARO varchar(62) NOT NULL,
+    GRUPPE varchar(40),
+    KUERZEL varchar(10),
+    LESEN smallint NOT NULL DEFAULT 0,
+    SCHREIBEN smallint NOT NULL DEFAULT 0,
+    LOESCHEN smallint NOT NULL DEFAULT 0
+);
+
 -- Archives and folders
+-- A folder: its internal id "archive:shelf:folder" (ARO), its archive (ANAME) and display name.
 CREATE TABLE ORDNER (
     ARO varchar(62) PRIMARY KEY,
-    ANAME varchar(3) NOT NULL
+    ANAME varchar(20) NOT NULL,
+    NAME varchar(80)
 );
 
 CREATE TABLE SYS_SUCHTAB (
