@@ -69,11 +69,31 @@ CREATE TABLE ORDNERRECHTE (
 );
 
 -- Archives and folders
+-- An archive: its id (ARO; 3 characters for created archives, MANDANTEN for the clients' archive),
+-- which is also the first part of its folders' ids. System archives (SYSTEM = 1) are not renamed or deleted.
+CREATE TABLE ARCHIVE (
+    ARO varchar(20) PRIMARY KEY,
+    NAME varchar(255) NOT NULL,
+    BESCHREIBUNG varchar(255),
+    ANLAGEDATUM timestamp NOT NULL DEFAULT now(),
+    SYSTEM smallint NOT NULL DEFAULT 0
+);
+
+-- A shelf of an archive (ANAME): its id (REGAL, the middle part of folder ids) and display name.
+CREATE TABLE REGALE (
+    ANAME varchar(20) NOT NULL REFERENCES ARCHIVE (ARO),
+    REGAL varchar(40) NOT NULL,
+    NAME varchar(255) NOT NULL,
+    PRIMARY KEY (ANAME, REGAL)
+);
+
 -- A folder: its internal id "archive:shelf:folder" (ARO), its archive (ANAME) and display name.
+-- System folders (SYSTEM = 1, the clients' invoice folders) are not renamed or deleted.
 CREATE TABLE ORDNER (
     ARO varchar(62) PRIMARY KEY,
     ANAME varchar(20) NOT NULL,
-    NAME varchar(80)
+    NAME varchar(255),
+    SYSTEM smallint NOT NULL DEFAULT 0
 );
 
 CREATE TABLE SYS_SUCHTAB (

@@ -42,6 +42,7 @@ namespace Dralalio.SDK.UAArchiv
             _sw.Restart();
 #endif
             #region Create
+            oiInfo = Ordner.Create(regalInfo, sOrdnerName, _odbcConnection);
 #if BENCHMARK
             Debug.WriteLine("OrdnerInfo erstellen: " + _sw.Elapsed.ToString());
 #endif

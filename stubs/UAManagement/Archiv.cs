@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Dralalio.Context;
 
 namespace UAManagement.Archiv
@@ -11,6 +13,14 @@ namespace UAManagement.Archiv
     {
         public string ARO { get; set; }
         public string NAME { get; set; }
+        public string BESCHREIBUNG { get; set; }
+        public DateTime ANLAGEDATUM { get; set; }
+
+        /// <summary>
+        /// The archive's shelves; null unless they were asked for.
+        /// </summary>
+        public List<RegalInfo> Regale { get; set; }
+
         public CManageError Error { get; set; }
     }
 
@@ -22,128 +32,486 @@ namespace UAManagement.Archiv
 
     public class RegalInfo
     {
+        public string ArchivId { get; set; }
+
+        /// <summary>
+        /// The shelf's part of its folders' ids.
+        /// </summary>
+        public string Id { get; set; }
+
+        /// <summary>
+        /// Display name; a new shelf without one is named after its id.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// The shelf's folders; null unless they were asked for.
+        /// </summary>
+        public List<OrdnerInfo> Ordner { get; set; }
     }
 
     public class OrdnerInfo
     {
+        /// <summary>
+        /// Internal folder id "archive:shelf:folder".
+        /// </summary>
         public string Id { get; set; }
+        public string Name { get; set; }
+        public string ArchivId { get; set; }
+        public string RegalId { get; set; }
         public CManageError Error { get; set; }
     }
 
     public class FolderTypeInfo
     {
+        /// <summary>
+        /// Id of the archive or folder described.
+        /// </summary>
+        public string Id { get; set; }
         public bool AllowDeleteRenameFolder { get; set; }
     }
 
     public static class Archiv
     {
+        /// <summary>
+        /// Creates the archive under the first free three-digit id.
+        /// </summary>
         public static ArchivInfo Create(string sName, string sBeschreibung, OdbcConnection con, DBType dbType, FIBU fibu)
         {
-            throw new NotImplementedException();
+            HashSet<string> oBelegt = new HashSet<string>(ReadAll("", con).Select(a => a.ARO));
+            string sARO = Enumerable.Range(1, 999).Select(n => n.ToString("000")).FirstOrDefault(s => !oBelegt.Contains(s));
+            if (sARO == null)
+            {
+                return new ArchivInfo { Error = new CManageError("Es ist keine freie Archiv-ID mehr vorhanden.") };
+            }
+
+            ArchivSql.Execute("insert into ARCHIVE (ARO, NAME, BESCHREIBUNG) values (?, ?, ?)", con, sARO, sName, sBeschreibung);
+            return GetById(sARO, con, false, false, false, false);
         }
 
+        /// <summary>
+        /// Deletes the archive with its shelves, folders and their rights.
+        /// </summary>
         public static CManageError Delete(string sARO, DBType dbType, FIBU fibu, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            ArchivSql.Execute("delete from ORDNERRECHTE where ARO in (select ARO from ORDNER where ANAME=?)", con, sARO);
+            ArchivSql.Execute("delete from ORDNER where ANAME=?", con, sARO);
+            ArchivSql.Execute("delete from REGALE where ANAME=?", con, sARO);
+            if (ArchivSql.Execute("delete from ARCHIVE where ARO=?", con, sARO) == 0)
+            {
+                return new CManageError(string.Format("Das Archiv {0} existiert nicht.", sARO));
+            }
+
+            return null;
         }
 
+        /// <summary>
+        /// False for a system archive.
+        /// </summary>
         public static bool IsAllowedModify(string sARO, string connStr)
         {
-            throw new NotImplementedException();
+            using (OdbcConnection con = ArchivSql.Open(connStr))
+            {
+                return ArchivSql.Count("select count(*) from ARCHIVE where ARO=? and SYSTEM<>0", con, sARO) == 0;
+            }
         }
 
         public static CManageError Rename(string sARO, string sNewName, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            if (ArchivSql.Execute("update ARCHIVE set NAME=? where ARO=?", con, sNewName, sARO) == 0)
+            {
+                return new CManageError(string.Format("Das Archiv {0} existiert nicht.", sARO));
+            }
+
+            return null;
         }
 
+        /// <summary>
+        /// The archives holding a folder on which the user, himself or through his groups, has the
+        /// rights asked for: true = granted, false = not granted, null = either.
+        /// </summary>
         public static List<ArchivInfo> GetByUser(string sKuerzel, OdbcConnection con, bool? bLesen, bool? bSchreiben, bool? bLoeschen)
         {
-            throw new NotImplementedException();
+            string sRechte = Recht("LESEN", bLesen) + Recht("SCHREIBEN", bSchreiben) + Recht("LOESCHEN", bLoeschen);
+            return ReadAll("where ARO in (select ORDNER.ANAME from ORDNER inner join ORDNERRECHTE on ORDNERRECHTE.ARO=ORDNER.ARO " +
+                           "where ORDNERRECHTE.KUERZEL=? or ORDNERRECHTE.GRUPPE in (select GRUPPE from GRUPPEN_BENUTZER where KUERZEL=?) " +
+                           "group by ORDNER.ARO, ORDNER.ANAME having true" + sRechte + ")", con, sKuerzel, sKuerzel);
         }
 
+        /// <summary>
+        /// Null for an unknown archive. The database keeps no fields or rights per archive, so
+        /// bMitFeldern and bMitRechten add nothing.
+        /// </summary>
         public static ArchivInfo GetById(string sARO, OdbcConnection con, bool bMitRegalen, bool bMitOrdnern, bool bMitFeldern, bool bMitRechten)
         {
-            throw new NotImplementedException();
+            ArchivInfo oArchiv = ReadAll("where ARO=?", con, sARO).FirstOrDefault();
+            if (oArchiv != null && bMitRegalen)
+            {
+                ReadRegale(oArchiv, bMitOrdnern, con);
+            }
+
+            return oArchiv;
         }
 
+        /// <summary>
+        /// bFilterMandOrdner leaves out the clients' archive, whose shelves are the clients' folders.
+        /// </summary>
         public static List<ArchivInfo> GetAll(OdbcConnection con, bool bMitRegalen, bool bMitOrdnern, bool bFilterMandOrdner)
         {
-            throw new NotImplementedException();
+            List<ArchivInfo> oArchive = ReadAll("", con);
+            if (bFilterMandOrdner)
+            {
+                oArchive.RemoveAll(a => a.ARO == Ordner.MandantenArchiv);
+            }
+
+            if (bMitRegalen)
+            {
+                oArchive.ForEach(a => ReadRegale(a, bMitOrdnern, con));
+            }
+
+            return oArchive;
+        }
+
+        private static string Recht(string sSpalte, bool? bRecht)
+        {
+            return bRecht == null ? "" : string.Format(" and max(ORDNERRECHTE.{0}) {1} 0", sSpalte, bRecht.Value ? ">" : "=");
+        }
+
+        private static List<ArchivInfo> ReadAll(string sWhere, OdbcConnection con, params object[] aWerte)
+        {
+            List<ArchivInfo> oArchive = new List<ArchivInfo>();
+            using (OdbcDataReader reader = ArchivSql.Command("select ARO, NAME, BESCHREIBUNG, ANLAGEDATUM from ARCHIVE " + sWhere + " order by ARO", con, aWerte).ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    oArchive.Add(new ArchivInfo
+                    {
+                        ARO = reader.GetString(0),
+                        NAME = reader.GetString(1),
+                        BESCHREIBUNG = reader.IsDBNull(2) ? null : reader.GetString(2),
+                        ANLAGEDATUM = reader.GetDateTime(3)
+                    });
+                }
+            }
+
+            return oArchive;
+        }
+
+        private static void ReadRegale(ArchivInfo oArchiv, bool bMitOrdnern, OdbcConnection con)
+        {
+            oArchiv.Regale = new List<RegalInfo>();
+            using (OdbcDataReader reader = ArchivSql.Command("select REGAL, NAME from REGALE where ANAME=? order by REGAL", con, oArchiv.ARO).ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    oArchiv.Regale.Add(new RegalInfo { ArchivId = oArchiv.ARO, Id = reader.GetString(0), Name = reader.GetString(1) });
+                }
+            }
+
+            if (bMitOrdnern)
+            {
+                oArchiv.Regale.ForEach(r => r.Ordner = Ordner.ReadAll("ANAME=? and split_part(ARO, ':', 2)=?", con, r.ArchivId, r.Id));
+            }
         }
     }
 
     public static class Regal
     {
+        /// <summary>
+        /// A shelf names its archive and its id, neither holding the id separator ':'.
+        /// </summary>
         public static bool IsValid(RegalInfo regalInfo)
         {
-            throw new NotImplementedException();
+            return regalInfo != null && !string.IsNullOrWhiteSpace(regalInfo.ArchivId) && !string.IsNullOrWhiteSpace(regalInfo.Id)
+                   && !regalInfo.ArchivId.Contains(":") && !regalInfo.Id.Contains(":");
         }
     }
 
     public static class Ordner
     {
+        /// <summary>
+        /// The clients' archive: one shelf per client (its number, 8 digits) plus the shelf of the base folders.
+        /// </summary>
+        internal const string MandantenArchiv = "MANDANTEN";
+
+        /// <summary>
+        /// Shelf of the base folders, which every client's shelf gets a copy of.
+        /// </summary>
+        internal const string BasisRegal = "BASIS";
+
+        /// <summary>
+        /// Creates the folder on the shelf (and the shelf, if it is new); the folder's part of its id
+        /// is its name in upper case.
+        /// </summary>
+        public static OrdnerInfo Create(RegalInfo regalInfo, string sOrdnerName, OdbcConnection con)
+        {
+            string sId = regalInfo.ArchivId + ":" + regalInfo.Id + ":" + sOrdnerName.ToUpperInvariant();
+            string sFehler = null;
+            if (sId.Length > 62 || sOrdnerName.Contains(":"))
+                sFehler = string.Format("Aus dem Namen '{0}' lässt sich keine Ordner-ID bilden (höchstens 62 Zeichen, ohne ':').", sOrdnerName);
+            else if (ArchivSql.Count("select count(*) from ARCHIVE where ARO=?", con, regalInfo.ArchivId) == 0)
+                sFehler = string.Format("Das Archiv {0} existiert nicht.", regalInfo.ArchivId);
+            else if (GetById(sId, con, false, false, false, false) != null)
+                sFehler = string.Format("Der Ordner {0} existiert bereits.", sId);
+
+            if (sFehler != null)
+            {
+                return new OrdnerInfo { Error = new CManageError(sFehler) };
+            }
+
+            Insert(sId, regalInfo.Name ?? regalInfo.Id, sOrdnerName, 0, con);
+            return GetById(sId, con, false, false, false, false);
+        }
+
+        /// <summary>
+        /// Null for an unknown folder. The database keeps no fields per folder, so the field flags
+        /// add nothing, and bCreate and bSafe change nothing.
+        /// </summary>
         public static OrdnerInfo GetById(string sId, OdbcConnection con, bool bWithStandardFields, bool bWithAppendedFields, bool bCreate, bool bSafe)
         {
-            throw new NotImplementedException();
+            return ReadAll("ARO=?", con, sId).FirstOrDefault();
         }
 
+        /// <summary>
+        /// A client's invoice folder: RECHNUNGEN, EINGANGSRECHNUNGEN or AUSGANGSRECHNUNGEN on a client's shelf.
+        /// </summary>
         public static bool IsSystemRechnungsordner(string sId)
         {
-            throw new NotImplementedException();
+            return Regex.IsMatch(sId, "^" + MandantenArchiv + @":\d{8}:(RECHNUNGEN|EINGANGSRECHNUNGEN|AUSGANGSRECHNUNGEN)$");
         }
 
+        /// <summary>
+        /// False for a system folder.
+        /// </summary>
         public static bool IsAllowedModify(string sId, string connStr)
         {
-            throw new NotImplementedException();
+            using (OdbcConnection con = ArchivSql.Open(connStr))
+            {
+                return ArchivSql.Count("select count(*) from ORDNER where ARO=? and SYSTEM<>0", con, sId) == 0;
+            }
         }
 
         public static CManageError Rename(string sId, string sNewDescription, DBType dbType, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            if (ArchivSql.Execute("update ORDNER set NAME=? where ARO=?", con, sNewDescription, sId) == 0)
+            {
+                return new CManageError(string.Format("Der Ordner {0} existiert nicht.", sId));
+            }
+
+            return null;
         }
 
+        /// <summary>
+        /// The folder id for the path "archive name:shelf name:folder name".
+        /// </summary>
         public static ResultAt<string> GetInternFolderName(string sPath, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            string[] aNamen = sPath.Split(new[] { ':' }, 3);
+            object oId = aNamen.Length < 3 ? null
+                : ArchivSql.Command("select ORDNER.ARO from ORDNER inner join ARCHIVE on ARCHIVE.ARO=ORDNER.ANAME " +
+                                    "inner join REGALE on REGALE.ANAME=ORDNER.ANAME and REGALE.REGAL=split_part(ORDNER.ARO, ':', 2) " +
+                                    "where ARCHIVE.NAME=? and REGALE.NAME=? and ORDNER.NAME=?", con, aNamen).ExecuteScalar();
+            if (oId == null)
+            {
+                return new ResultAt<string> { Error = new CManageError(string.Format("Der Ordner {0} existiert nicht.", sPath)) };
+            }
+
+            return new ResultAt<string> { Result = (string)oId };
         }
 
+        /// <summary>
+        /// A folder on the clients' archive's base shelf.
+        /// </summary>
         public static bool IsBasisordner(string sId)
         {
-            throw new NotImplementedException();
+            return sId.StartsWith(MandantenArchiv + ":" + BasisRegal + ":", StringComparison.Ordinal);
         }
 
+        /// <summary>
+        /// Deletes the clients' copies of the base folder, unless one of them holds documents.
+        /// </summary>
         public static BoolResult DeleteBasisOrdner(OrdnerInfo ordnerInfo, DBType dbType, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            const string sKopien = "select ARO from ORDNER where ANAME=? and split_part(ARO, ':', 3)=? and ARO<>? and SYSTEM=0";
+            object[] aWerte = { MandantenArchiv, ordnerInfo.Id.Split(':')[2], ordnerInfo.Id };
+            if (ArchivSql.Count("select count(*) from SYS_SUCHTAB where ARO in (" + sKopien + ")", con, aWerte) > 0)
+            {
+                return new BoolResult(false, "Der Basisordner kann nicht gelöscht werden, da Mandantenordner zu ihm Dokumente enthalten.");
+            }
+
+            ArchivSql.Execute("delete from ORDNERRECHTE where ARO in (" + sKopien + ")", con, aWerte);
+            ArchivSql.Execute("delete from ORDNER where ARO in (" + sKopien + ")", con, aWerte);
+            return new BoolResult();
         }
 
+        /// <summary>
+        /// Deletes the folder and its rights.
+        /// </summary>
         public static CManageError Delete(OrdnerInfo ordnerInfo, DBType dbType, FIBU fibu, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            ArchivSql.Execute("delete from ORDNERRECHTE where ARO=?", con, ordnerInfo.Id);
+            if (ArchivSql.Execute("delete from ORDNER where ARO=?", con, ordnerInfo.Id) == 0)
+            {
+                return new CManageError(string.Format("Der Ordner {0} existiert nicht.", ordnerInfo.Id));
+            }
+
+            return null;
         }
 
+        /// <summary>
+        /// The type of the archive's folders, narrowed to a shelf and a folder (their id parts) when
+        /// given; without either, the archive itself comes first.
+        /// </summary>
         public static FolderTypeInfo[] GetFolderTypeInfo(string sARO, string sRegal, string sOrdner, string connStr)
         {
-            throw new NotImplementedException();
+            string sSql = "select ARO, SYSTEM from ORDNER where ANAME=?";
+            List<object> oWerte = new List<object> { sARO };
+            if (!string.IsNullOrEmpty(sRegal))
+            {
+                sSql += " and split_part(ARO, ':', 2)=?";
+                oWerte.Add(sRegal);
+            }
+
+            if (!string.IsNullOrEmpty(sOrdner))
+            {
+                sSql += " and split_part(ARO, ':', 3)=?";
+                oWerte.Add(sOrdner);
+            }
+
+            if (oWerte.Count == 1)
+            {
+                sSql = "select ARO, SYSTEM from ARCHIVE where ARO=? union all " + sSql;
+                oWerte.Insert(0, sARO);
+            }
+
+            List<FolderTypeInfo> oTypen = new List<FolderTypeInfo>();
+            using (OdbcConnection con = ArchivSql.Open(connStr))
+            using (OdbcDataReader reader = ArchivSql.Command(sSql, con, oWerte.ToArray()).ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    oTypen.Add(new FolderTypeInfo { Id = reader.GetString(0), AllowDeleteRenameFolder = reader.GetInt16(1) == 0 });
+                }
+            }
+
+            return oTypen.ToArray();
         }
 
+        /// <summary>
+        /// Creates the client's folder (a system folder) on the client's shelf of the archive,
+        /// null meaning the clients' archive; archive and shelf are created if missing, an existing
+        /// folder is kept.
+        /// </summary>
         public static CManageInfo CreateMandantFolder(string sArchivId, int nMandNr, int nGes, string sFolderName, FIBU fibu, DBType dbType, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            if (sArchivId == null)
+            {
+                MandFolderSync.CreateMandantenArchiv(con);
+            }
+
+            string sRegal = nMandNr.ToString("00000000");
+            Insert((sArchivId ?? MandantenArchiv) + ":" + sRegal + ":" + sFolderName.ToUpperInvariant(), sRegal, sFolderName, 1, con);
+            return new CManageInfo();
+        }
+
+        /// <summary>
+        /// Inserts the folder unless it exists, and its shelf (named sRegalName) unless it exists.
+        /// </summary>
+        internal static void Insert(string sId, string sRegalName, string sName, int nSystem, OdbcConnection con)
+        {
+            string[] aTeile = sId.Split(':');
+            InsertRegal(aTeile[0], aTeile[1], sRegalName, con);
+            ArchivSql.Execute("insert into ORDNER (ARO, ANAME, NAME, SYSTEM) values (?, ?, ?, ?) on conflict do nothing", con, sId, aTeile[0], sName, nSystem);
+        }
+
+        internal static void InsertRegal(string sARO, string sRegal, string sName, OdbcConnection con)
+        {
+            ArchivSql.Execute("insert into REGALE (ANAME, REGAL, NAME) values (?, ?, ?) on conflict do nothing", con, sARO, sRegal, sName);
+        }
+
+        internal static List<OrdnerInfo> ReadAll(string sWhere, OdbcConnection con, params object[] aWerte)
+        {
+            List<OrdnerInfo> oOrdner = new List<OrdnerInfo>();
+            using (OdbcDataReader reader = ArchivSql.Command("select ARO, ANAME, NAME, split_part(ARO, ':', 2) from ORDNER where " + sWhere + " order by ARO", con, aWerte).ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    oOrdner.Add(new OrdnerInfo
+                    {
+                        Id = reader.GetString(0),
+                        ArchivId = reader.GetString(1),
+                        Name = reader.IsDBNull(2) ? null : reader.GetString(2),
+                        RegalId = reader.GetString(3)
+                    });
+                }
+            }
+
+            return oOrdner;
         }
     }
 
     public static class MandFolderSync
     {
+        /// <summary>
+        /// A client's copy of a base folder.
+        /// </summary>
         public static bool IsInderectBasisordner(string sId, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            string[] aTeile = sId.Split(':');
+            return aTeile.Length == 3 && aTeile[0] == Ordner.MandantenArchiv && aTeile[1] != Ordner.BasisRegal
+                   && Ordner.GetById(Ordner.MandantenArchiv + ":" + Ordner.BasisRegal + ":" + aTeile[2], con, false, false, false, false) != null;
         }
 
+        /// <summary>
+        /// Gives the client's shelf in the clients' archive a copy of every base folder it lacks.
+        /// </summary>
         public static CManageError CreateMandantenFolder(int nMandNr, int nGes, FIBU fibu, DBType dbType, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            CreateMandantenArchiv(con);
+            string sRegal = nMandNr.ToString("00000000");
+            Ordner.InsertRegal(Ordner.MandantenArchiv, sRegal, sRegal, con);
+            foreach (OrdnerInfo oBasis in Ordner.ReadAll("ANAME=? and split_part(ARO, ':', 2)=?", con, Ordner.MandantenArchiv, Ordner.BasisRegal))
+            {
+                Ordner.Insert(Ordner.MandantenArchiv + ":" + sRegal + ":" + oBasis.Id.Split(':')[2], sRegal, oBasis.Name, 0, con);
+            }
+
+            return null;
+        }
+
+        internal static void CreateMandantenArchiv(OdbcConnection con)
+        {
+            ArchivSql.Execute("insert into ARCHIVE (ARO, NAME, SYSTEM) values (?, ?, 1) on conflict do nothing", con, Ordner.MandantenArchiv, "Mandanten");
+        }
+    }
+
+    internal static class ArchivSql
+    {
+        internal static OdbcCommand Command(string sSql, OdbcConnection con, params object[] aWerte)
+        {
+            OdbcCommand cmd = new OdbcCommand(sSql, con);
+            foreach (object oWert in aWerte)
+            {
+                cmd.Parameters.AddWithValue("", oWert);
+            }
+
+            return cmd;
+        }
+
+        internal static int Execute(string sSql, OdbcConnection con, params object[] aWerte)
+        {
+            return Command(sSql, con, aWerte).ExecuteNonQuery();
+        }
+
+        internal static int Count(string sSql, OdbcConnection con, params object[] aWerte)
+        {
+            return Convert.ToInt32(Command(sSql, con, aWerte).ExecuteScalar());
+        }
+
+        internal static OdbcConnection Open(string connStr)
+        {
+            OdbcConnection con = new OdbcConnection(connStr);
+            con.Open();
+            return con;
         }
     }
 }
