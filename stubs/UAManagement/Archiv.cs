@@ -400,7 +400,7 @@ namespace UAManagement.Archiv
         /// <summary>
         /// Creates the client's folder (a system folder) on the client's shelf of the archive,
         /// null meaning the clients' archive; archive and shelf are created if missing, an existing
-        /// folder is kept.
+        /// folder is kept. The shelf is the client's; the database keeps no company (nGes).
         /// </summary>
         public static CManageInfo CreateMandantFolder(string sArchivId, int nMandNr, int nGes, string sFolderName, FIBU fibu, DBType dbType, OdbcConnection con)
         {
