@@ -329,7 +329,7 @@ namespace Dralalio.Context
         where TUD : IUAInstance
         where TUC : IUAInstance
     {
-        private readonly Dictionary<string, TUD> _udInstances = new Dictionary<string, TUD>();
+        private readonly List<TUD> _udInstances = new List<TUD>();
         private TUD _currentUDInstance;
 
         protected abstract TUD CreateNewUDInstance();
@@ -349,29 +349,35 @@ namespace Dralalio.Context
             return _currentUDInstance;
         }
 
+        /// <summary>
+        /// The instance whose InstanceUID is the given one, or null.
+        /// </summary>
         public TUD GetUDInstance(string instanceUID)
         {
-            TUD instance;
-            if (instanceUID != null && _udInstances.TryGetValue(instanceUID, out instance))
-                return instance;
-            return default(TUD);
+            return _udInstances.Find(instance => instance.InstanceUID == instanceUID);
         }
 
+        /// <summary>
+        /// Creates a new instance through the factory; it becomes the current one.
+        /// </summary>
         public TUD AddNewUDInstance()
         {
             TUD instance = CreateNewUDInstance();
-            _udInstances[instance.InstanceUID] = instance;
+            _udInstances.Add(instance);
             _currentUDInstance = instance;
             return instance;
         }
 
+        /// <summary>
+        /// Removes and disposes the instance; false when no instance has that InstanceUID.
+        /// </summary>
         public bool DeleteUDInstance(string instanceUID)
         {
             TUD instance = GetUDInstance(instanceUID);
             if (instance == null)
                 return false;
 
-            _udInstances.Remove(instanceUID);
+            _udInstances.Remove(instance);
             if (ReferenceEquals(instance, _currentUDInstance))
                 _currentUDInstance = default(TUD);
             instance.Dispose();

@@ -92,9 +92,14 @@ namespace Dralalio.Context
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The field validation mode last saved by SaveFieldValidationMode.
+        /// </summary>
+        public bool FieldValidationMode { get; private set; }
+
         public void SaveFieldValidationMode(bool enable)
         {
-            throw new NotImplementedException();
+            FieldValidationMode = enable;
         }
     }
 
