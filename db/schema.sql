@@ -94,5 +94,95 @@ CREATE TABLE LIEFERANTEN (
     KANZLEI integer NOT NULL DEFAULT 0,
     BETRIEBNR integer NOT NULL DEFAULT 0,
     NR bigint NOT NULL,
-    BEZEICHNUNG varchar(80)
+    BEZEICHNUNG varchar(80),
+    IBAN varchar(34),
+    USTID varchar(20)
+);
+
+-- The index of a document: its folder, its parent document and its index fields (name, value).
+CREATE TABLE SYS_DOCINDEX (
+    DOCUID varchar(40) PRIMARY KEY,
+    PARENT_DOCUID varchar(40),
+    ARO varchar(62)
+);
+
+CREATE TABLE SYS_DOCINDEX_FELDER (
+    DOCUID varchar(40) NOT NULL REFERENCES SYS_DOCINDEX (DOCUID) ON DELETE CASCADE,
+    NAME varchar(60) NOT NULL,
+    WERT text,
+    PRIMARY KEY (DOCUID, NAME)
+);
+
+-- Split booking rows of a document (HEFT_ID = document UID), kept in the order they were saved (ID).
+CREATE TABLE SYS_BU_SPLIT (
+    ID serial PRIMARY KEY,
+    HEFT_ID varchar(40) NOT NULL,
+    SPLITNR integer NOT NULL DEFAULT 0,
+    GKONTO bigint NOT NULL DEFAULT 0,
+    KOST1 varchar(20),
+    KOST2 varchar(20),
+    SL_BU varchar(10),
+    NETTO double precision NOT NULL DEFAULT 0,
+    BRUTTO double precision NOT NULL DEFAULT 0,
+    MWST double precision NOT NULL DEFAULT 0,
+    BUTEXT varchar(255)
+);
+
+-- Personal accounts (KONTOART 1 or 2, e.g. suppliers) with their account-assignment proposal.
+CREATE TABLE PERSONENKONTEN (
+    MANDNR integer NOT NULL,
+    KANZLEI integer NOT NULL DEFAULT 0,
+    FIBU integer NOT NULL,
+    BETRIEBNR integer NOT NULL DEFAULT 0,
+    KONTOART integer NOT NULL,
+    KONTO bigint NOT NULL,
+    BEZEICHNUNG varchar(80),
+    STRASSE varchar(80),
+    PLZ varchar(10),
+    ORT varchar(80),
+    U_ST_ID varchar(20),
+    STEUERNR varchar(20),
+    VORSCHLAG_KONTO bigint NOT NULL DEFAULT 0,
+    VORSCHLAG_KOST1 varchar(20),
+    VORSCHLAG_KOST2 varchar(20),
+    VORSCHLAG_BU integer NOT NULL DEFAULT 0,
+    PRIMARY KEY (MANDNR, KANZLEI, FIBU, BETRIEBNR, KONTOART, KONTO)
+);
+
+-- ZUGFeRD account-assignment proposals of a client: which fields they fill (USE_*) and the rules per
+-- tax type, category and rate (the first matching rule in ID order wins).
+CREATE TABLE SYS_ZUGFERD_VORSCHLAG (
+    MANDNR integer NOT NULL,
+    KANZLEI integer NOT NULL DEFAULT 0,
+    BETRIEBNR integer NOT NULL DEFAULT 0,
+    FIBU integer NOT NULL,
+    USE_GKONTO smallint NOT NULL DEFAULT 0,
+    USE_KOST1 smallint NOT NULL DEFAULT 0,
+    USE_KOST2 smallint NOT NULL DEFAULT 0,
+    USE_SL_BU smallint NOT NULL DEFAULT 0,
+    PRIMARY KEY (MANDNR, KANZLEI, BETRIEBNR, FIBU)
+);
+
+CREATE TABLE SYS_ZUGFERD_KONTIERUNG (
+    ID serial PRIMARY KEY,
+    MANDNR integer NOT NULL,
+    KANZLEI integer NOT NULL DEFAULT 0,
+    BETRIEBNR integer NOT NULL DEFAULT 0,
+    FIBU integer NOT NULL,
+    STEUERART varchar(10),
+    STEUERKATEGORIE varchar(10),
+    MWST varchar(10),
+    GKONTO bigint NOT NULL DEFAULT 0,
+    KOST1 varchar(20),
+    KOST2 varchar(20),
+    SL_BU varchar(10)
+);
+
+-- Cost-centre split of a document.
+CREATE TABLE SYS_KOSTENSTELLENAUFTEILUNG (
+    ID serial PRIMARY KEY,
+    DOCUID varchar(40) NOT NULL,
+    KOST1 varchar(20),
+    KOST2 varchar(20),
+    BETRAG double precision NOT NULL DEFAULT 0
 );

@@ -1,6 +1,5 @@
 // Namespaces of the product that the SDK names in using directives but takes nothing from.
 // This file is compiled into the SDK so that those directives resolve.
-namespace Dralalio.DB { }
 namespace Dralalio.Common.ExportModels { }
 namespace Dralalio.Export { }
 namespace Dralalio.DBEntity { }

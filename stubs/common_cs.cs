@@ -26,9 +26,16 @@ namespace common_cs
             return NativeCheckFactoryID(herstellerID);
         }
 
+        /// <summary>
+        /// True for an invoice folder: the last part of its id is RECHNUNGEN, EINGANGSRECHNUNGEN or
+        /// AUSGANGSRECHNUNGEN (e.g. "MANDANTEN:00000042:EINGANGSRECHNUNGEN").
+        /// </summary>
         public static bool IsRechnung(string sOrdnerId)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(sOrdnerId))
+                return false;
+            string sOrdner = sOrdnerId.Substring(sOrdnerId.LastIndexOf(':') + 1).ToUpperInvariant();
+            return sOrdner == "RECHNUNGEN" || sOrdner == "EINGANGSRECHNUNGEN" || sOrdner == "AUSGANGSRECHNUNGEN";
         }
     }
 

@@ -1,0 +1,43 @@
+// Replacement for the product's cost-centre split of a document
+// (Dralalio.UACommon.Kostenstellenaufteilung) on the archive database.
+using System;
+using System.Collections.Generic;
+using System.Data.Odbc;
+
+namespace Dralalio.UACommon.Kostenstellenaufteilung
+{
+    public class KostenstellenaufteilungInfo
+    {
+        public string DOCUID { get; set; }
+        public string KOST1 { get; set; }
+        public string KOST2 { get; set; }
+        public double BETRAG { get; set; }
+    }
+
+    public static class Kostenstellenaufteilung
+    {
+        /// <summary>
+        /// The cost-centre shares of the document in the order they were stored (empty list when none).
+        /// </summary>
+        public static List<KostenstellenaufteilungInfo> GetByDocUID(string sDocUID, OdbcConnection con)
+        {
+            List<KostenstellenaufteilungInfo> list = new List<KostenstellenaufteilungInfo>();
+            OdbcCommand cmd = new OdbcCommand("select KOST1, KOST2, BETRAG from SYS_KOSTENSTELLENAUFTEILUNG where DOCUID=? order by ID", con);
+            cmd.Parameters.AddWithValue("", sDocUID);
+            using (OdbcDataReader odr = cmd.ExecuteReader())
+            {
+                while (odr.Read())
+                {
+                    list.Add(new KostenstellenaufteilungInfo()
+                    {
+                        DOCUID = sDocUID,
+                        KOST1 = odr["KOST1"] as string,
+                        KOST2 = odr["KOST2"] as string,
+                        BETRAG = Convert.ToDouble(odr["BETRAG"])
+                    });
+                }
+            }
+            return list;
+        }
+    }
+}

@@ -1,0 +1,152 @@
+// Replacement for the product's ZUGFeRD helpers (Dralalio.UACommonUD.CZUGFerd: version of an invoice,
+// supplier lookup, account-assignment proposals) and the proposal types, on the archive database.
+using System;
+using System.Collections.Generic;
+using System.Data.Odbc;
+using System.Xml;
+using UAManagement.Fibu;
+
+namespace UAManagement.Fibu
+{
+    /// <summary>
+    /// The ZUGFeRD account-assignment proposals of a client: the rules and which row fields they fill.
+    /// </summary>
+    public class ZUGFeRDVorschlagFelderInfo
+    {
+        public bool USE_GKONTO { get; set; }
+        public bool USE_KOST1 { get; set; }
+        public bool USE_KOST2 { get; set; }
+        public bool USE_SL_BU { get; set; }
+        public ZUGFeRDKontierungsInfo[] KontierungsVoschlaege { get; set; } = new ZUGFeRDKontierungsInfo[0];
+    }
+
+    /// <summary>
+    /// One rule: applies to a tax entry of this type, category and rate (MWST as text, e.g. "19,00").
+    /// </summary>
+    public class ZUGFeRDKontierungsInfo
+    {
+        public string STEUERART { get; set; }
+        public string STEUERKATEGORIE { get; set; }
+        public string MWST { get; set; }
+        public long GKONTO { get; set; }
+        public string KOST1 { get; set; }
+        public string KOST2 { get; set; }
+        public string SL_BU { get; set; }
+    }
+}
+
+namespace Dralalio.UACommonUD
+{
+    public static class CZUGFerd
+    {
+        private const string NsV1 = "urn:ferd:CrossIndustryDocument:invoice:1p0";
+        private const string NsV2 = "urn:un:unece:uncefact:data:standard:CrossIndustryInvoice:100";
+
+        /// <summary>
+        /// 1 for ZUGFeRD 1.0, 2 for ZUGFeRD 2.0, 3 for ZUGFeRD 2.1/2.2 (Factur-X or XRechnung
+        /// guideline), -1 for any other root.
+        /// </summary>
+        public static int GetVersionFromRootNode(XmlNode rootNode)
+        {
+            if (rootNode == null)
+                return -1;
+            if (rootNode.LocalName == "CrossIndustryDocument" && rootNode.NamespaceURI == NsV1)
+                return 1;
+            if (rootNode.LocalName != "CrossIndustryInvoice" || rootNode.NamespaceURI != NsV2)
+                return -1;
+
+            XmlNode guideline = rootNode.SelectSingleNode("*[local-name()='ExchangedDocumentContext']"
+                + "/*[local-name()='GuidelineSpecifiedDocumentContextParameter']/*[local-name()='ID']");
+            string sGuideline = guideline == null ? "" : guideline.InnerText;
+            if (sGuideline.Contains("urn:factur-x.eu:") || sGuideline.Contains("urn:xeinkauf.de:"))
+                return 3;
+            return 2;
+        }
+
+        /// <summary>
+        /// Number of the client's supplier (LIEFERANTEN) with one of the IBANs, else with the VAT id
+        /// of the index field "U.St.Id" or the given id; -1 when there is none.
+        /// </summary>
+        public static long TryGetKreditor(int nMandNr, int nKanzlei, int nBetriebNr, Dictionary<string, string> indexFields, List<string> ibans, string ustId, OdbcConnection con)
+        {
+            foreach (string iban in ibans)
+            {
+                long nr = FindLieferant(nMandNr, nKanzlei, nBetriebNr, "IBAN", iban, con);
+                if (nr != -1)
+                    return nr;
+            }
+
+            string sIndexUStId;
+            foreach (string id in new[] { indexFields.TryGetValue("U.St.Id", out sIndexUStId) ? sIndexUStId : null, ustId })
+            {
+                if (string.IsNullOrWhiteSpace(id))
+                    continue;
+                long nr = FindLieferant(nMandNr, nKanzlei, nBetriebNr, "USTID", id, con);
+                if (nr != -1)
+                    return nr;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// The client's proposal settings with their rules in stored order, or null when the client
+        /// has none.
+        /// </summary>
+        public static ZUGFeRDVorschlagFelderInfo GetVorschlagFelderInfoById(int nMandNr, int nKanzlei, int nBetriebNr, int nFibu, OdbcConnection con)
+        {
+            ZUGFeRDVorschlagFelderInfo info;
+            OdbcCommand cmd = Command("select USE_GKONTO, USE_KOST1, USE_KOST2, USE_SL_BU from SYS_ZUGFERD_VORSCHLAG"
+                + " where MANDNR=? and KANZLEI=? and BETRIEBNR=? and FIBU=?", con, nMandNr, nKanzlei, nBetriebNr, nFibu);
+            using (OdbcDataReader odr = cmd.ExecuteReader())
+            {
+                if (!odr.Read())
+                    return null;
+                info = new ZUGFeRDVorschlagFelderInfo()
+                {
+                    USE_GKONTO = Convert.ToInt32(odr["USE_GKONTO"]) != 0,
+                    USE_KOST1 = Convert.ToInt32(odr["USE_KOST1"]) != 0,
+                    USE_KOST2 = Convert.ToInt32(odr["USE_KOST2"]) != 0,
+                    USE_SL_BU = Convert.ToInt32(odr["USE_SL_BU"]) != 0
+                };
+            }
+
+            List<ZUGFeRDKontierungsInfo> rules = new List<ZUGFeRDKontierungsInfo>();
+            cmd = Command("select STEUERART, STEUERKATEGORIE, MWST, GKONTO, KOST1, KOST2, SL_BU from SYS_ZUGFERD_KONTIERUNG"
+                + " where MANDNR=? and KANZLEI=? and BETRIEBNR=? and FIBU=? order by ID", con, nMandNr, nKanzlei, nBetriebNr, nFibu);
+            using (OdbcDataReader odr = cmd.ExecuteReader())
+            {
+                while (odr.Read())
+                {
+                    rules.Add(new ZUGFeRDKontierungsInfo()
+                    {
+                        STEUERART = odr["STEUERART"] as string,
+                        STEUERKATEGORIE = odr["STEUERKATEGORIE"] as string,
+                        MWST = odr["MWST"] as string ?? "",
+                        GKONTO = Convert.ToInt64(odr["GKONTO"]),
+                        KOST1 = odr["KOST1"] as string,
+                        KOST2 = odr["KOST2"] as string,
+                        SL_BU = odr["SL_BU"] as string
+                    });
+                }
+            }
+            info.KontierungsVoschlaege = rules.ToArray();
+            return info;
+        }
+
+        private static long FindLieferant(int nMandNr, int nKanzlei, int nBetriebNr, string sColumn, string sValue, OdbcConnection con)
+        {
+            OdbcCommand cmd = Command("select NR from LIEFERANTEN where MANDNR=? and KANZLEI=? and BETRIEBNR=? and " + sColumn + "=? order by NR",
+                                      con, nMandNr, nKanzlei, nBetriebNr, sValue);
+            object nr = cmd.ExecuteScalar();
+            return nr == null || nr is DBNull ? -1 : Convert.ToInt64(nr);
+        }
+
+        private static OdbcCommand Command(string sql, OdbcConnection con, params object[] values)
+        {
+            OdbcCommand cmd = new OdbcCommand(sql, con);
+            foreach (object value in values)
+                cmd.Parameters.AddWithValue("", value);
+            return cmd;
+        }
+    }
+}
