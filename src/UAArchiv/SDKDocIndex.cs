@@ -1330,7 +1330,7 @@ namespace Dralalio.SDK.UAArchiv
                                                     {
                                                         string gKontoIndexName = string.Empty;
                                                         if (_sysContext.Data.Fibu == FIBU.DATEV)
-                                                            gKontoIndexName = "G-Konto";
+                                                            gKontoIndexName = "G - Konto";
                                                         else
                                                             gKontoIndexName = "Gegenkonto";
                                                         IndexFields[gKontoIndexName] = kontoInfo.KontenVorschlag.KONTO.ToString();
@@ -1959,7 +1959,7 @@ namespace Dralalio.SDK.UAArchiv
                                                     {
                                                         string gKontoIndexName = string.Empty;
                                                         if (_sysContext.Data.Fibu == FIBU.DATEV)
-                                                            gKontoIndexName = "G-Konto";
+                                                            gKontoIndexName = "G - Konto";
                                                         else
                                                             gKontoIndexName = "Gegenkonto";
                                                         IndexFields[gKontoIndexName] = kontoInfo.KontenVorschlag.KONTO.ToString();

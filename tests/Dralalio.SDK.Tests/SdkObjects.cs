@@ -1,7 +1,9 @@
 using System.Reflection;
 using System.Runtime.Serialization;
 using Dralalio.Context;
+using Dralalio.DB;
 using Dralalio.SDK;
+using Dralalio.SDK.UAArchiv;
 using Xunit;
 
 namespace Dralalio.SDK.Tests
@@ -25,6 +27,20 @@ namespace Dralalio.SDK.Tests
             T sdkObject = Create<T>();
             Assert.True(sdkObject.Open());
             return sdkObject;
+        }
+
+        /// <summary>
+        /// An opened SDKDocIndex with the empty document index its constructor creates.
+        /// </summary>
+        public static SDKDocIndex OpenDocIndex()
+        {
+            SDKDocIndex docIndex = Create<SDKDocIndex>();
+            CSystemContext sysContext = (CSystemContext)typeof(UASDKStammBase).GetField("_sysContext", BindingFlags.NonPublic | BindingFlags.Instance)
+                                                                              .GetValue(docIndex);
+            typeof(SDKDocIndex).GetField("_udDocIndex", BindingFlags.NonPublic | BindingFlags.Instance)
+                               .SetValue(docIndex, new UDDocIndex(sysContext));
+            Assert.True(docIndex.Open());
+            return docIndex;
         }
     }
 }
