@@ -106,7 +106,6 @@ namespace Dralalio.DB
                     }
                 }
             }
-            Sys_bu_SplitDataTable.AcceptChanges();
             return 0;
         }
 
