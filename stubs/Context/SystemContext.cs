@@ -55,7 +55,7 @@ namespace Dralalio.Context
 
         public int KNE { get; set; }
 
-        public CultureInfo CurrentCultureInfo { get; set; } = CultureInfo.GetCultureInfo("de-DE");
+        public CultureInfo CurrentCultureInfo { get; set; } = CultureInfo.CurrentCulture;
 
         public CSystemContext GetBaseSystemContext()
         {
