@@ -66,7 +66,7 @@ namespace Dralalio.SDK.BBS
             // the returned GruppenInfo.
             if (string.IsNullOrWhiteSpace(sGruppenName)) throw new System.ArgumentException("Der Parameter sGruppenName darf nicht null oder leer sein.");
             ThrowExceptionIfDatabaseClosed();
-            GruppenInfo nGroup = null;
+            GruppenInfo nGroup = new GruppenInfo();
             try
             {
                 // Groups created through this SDK are always of type eStandard.

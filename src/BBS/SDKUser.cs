@@ -258,7 +258,7 @@ namespace Dralalio.SDK.BBS
         {
             ThrowExceptionIfDatabaseClosed();
 
-            UserInfos oUsers = null;
+            UserInfos oUsers = new UserInfos();
 
             #region Daten ermitteln
 
@@ -289,7 +289,7 @@ namespace Dralalio.SDK.BBS
 
             ThrowExceptionIfDatabaseClosed();
 
-            UserInfos oUsers = null;
+            UserInfos oUsers = new UserInfos();
             try
             {
                 oUsers = User.GetInGroup(sGruppenName, _odbcConnection);
@@ -315,7 +315,7 @@ namespace Dralalio.SDK.BBS
 
             ThrowExceptionIfDatabaseClosed();
 
-            UserInfos oUsers = null;
+            UserInfos oUsers = new UserInfos();
             try
             {
                 oUsers = User.GetNotInGroup(sGruppenName, _odbcConnection);
