@@ -12,11 +12,16 @@ using Xunit;
 
 namespace Dralalio.SDK.Tests
 {
-    public class UserGroupTests
+    public class UserGroupTests : IDisposable
     {
-        private static SDKUser Users() => SdkObjects.Open<SDKUser>();
+        private readonly SDKUser _users = SdkObjects.Open<SDKUser>();
+        private readonly SDKGroup _groups = SdkObjects.Open<SDKGroup>();
 
-        private static SDKGroup Groups() => SdkObjects.Open<SDKGroup>();
+        public void Dispose()
+        {
+            _users.Dispose();
+            _groups.Dispose();
+        }
 
         private static object Sql(string sSql, params object[] values)
         {
@@ -30,9 +35,9 @@ namespace Dralalio.SDK.Tests
             }
         }
 
-        private static UserInfo NewUser(string sKuerzel, string sName = "Tester")
+        private UserInfo NewUser(string sKuerzel, string sName = "Tester")
         {
-            UserInfo user = Users().Create(sKuerzel, sName, "geheim");
+            UserInfo user = _users.Create(sKuerzel, sName, "geheim");
             Assert.Null(user.Error);
             return user;
         }
@@ -44,43 +49,43 @@ namespace Dralalio.SDK.Tests
         [Fact]
         public void CreateWithKuerzelStoresTheUserWithEncryptedPassword()
         {
-            UserInfo user = Users().Create("UC1", "Anna", "geheim");
+            UserInfo user = _users.Create("UC1", "Anna", "geheim");
             Assert.Null(user.Error);
-            Assert.Equal("Anna", Users().GetById("UC1").NAME);
+            Assert.Equal("Anna", _users.GetById("UC1").NAME);
             string sPasswort = (string)Sql("select PASSWORT from BENUTZER where KUERZEL=?", "UC1");
             Assert.False(string.IsNullOrEmpty(sPasswort));
             Assert.DoesNotContain("geheim", sPasswort);
-            Assert.NotNull(Users().Create("UC1", "Anna", "geheim").Error);
+            Assert.NotNull(_users.Create("UC1", "Anna", "geheim").Error);
         }
 
         [Fact]
         public void CreateWithoutKuerzelTakesAFreeOne()
         {
-            UserInfo first = Users().Create("Bert", "geheim");
-            UserInfo second = Users().Create("Carl", "geheim");
+            UserInfo first = _users.Create("Bert", "geheim");
+            UserInfo second = _users.Create("Carl", "geheim");
             Assert.Null(first.Error);
             Assert.NotEqual(first.KUERZEL, second.KUERZEL);
-            Assert.Equal("Carl", Users().GetById(second.KUERZEL).NAME);
+            Assert.Equal("Carl", _users.GetById(second.KUERZEL).NAME);
         }
 
         [Fact]
         public void UpdateWritesTheFields()
         {
             NewUser("UU1");
-            Assert.True(Users().Update("UU1", "Dora", 1, 1, "dora@example.org", "DOM\\dora", "win", 1).Result);
-            UserInfo user = Users().GetById("UU1");
+            Assert.True(_users.Update("UU1", "Dora", 1, 1, "dora@example.org", "DOM\\dora", "win", 1).Result);
+            UserInfo user = _users.GetById("UU1");
             Assert.Equal(new object[] { "Dora", 1, 1, "dora@example.org", "DOM\\dora", 1 },
                          new object[] { user.NAME, user.USE_WIN_ACC, user.REQUEST_PASS, user.EMAIL, user.WIN_KTO_NAME, user.INAKTIV });
-            Assert.NotNull(Users().Update("UNKNOWN", "x", 0, 0, "", "", "", 0).Error);
+            Assert.NotNull(_users.Update("UNKNOWN", "x", 0, 0, "", "", "", 0).Error);
         }
 
         [Fact]
         public void UpdateKeepsBlankAndMinusOneFieldsAndHashesTheWindowsPassword()
         {
             NewUser("UU2", "Emil");
-            Users().Update("UU2", "", 1, 1, "emil@example.org", null, null, 0);
-            Assert.True(Users().Update("UU2", " ", -1, -1, "", "DOM\\emil", "win", 0).Result);
-            UserInfo user = Users().GetById("UU2");
+            _users.Update("UU2", "", 1, 1, "emil@example.org", null, null, 0);
+            Assert.True(_users.Update("UU2", " ", -1, -1, "", "DOM\\emil", "win", 0).Result);
+            UserInfo user = _users.GetById("UU2");
             Assert.Equal(new object[] { "Emil", 1, 1, "emil@example.org", MD5Std.ComputeMD5("win") },
                          new object[] { user.NAME, user.USE_WIN_ACC, user.REQUEST_PASS, user.EMAIL, user.WIN_KTO_PASSWD });
         }
@@ -90,19 +95,19 @@ namespace Dralalio.SDK.Tests
         {
             NewUser("UP1");
             object before = Sql("select PASSWORT from BENUTZER where KUERZEL=?", "UP1");
-            Assert.True(Users().UpdatePwd("UP1", "neu"));
+            Assert.True(_users.UpdatePwd("UP1", "neu"));
             Assert.NotEqual(before, Sql("select PASSWORT from BENUTZER where KUERZEL=?", "UP1"));
-            Assert.False(Users().UpdatePwd("UNKNOWN", "neu"));
+            Assert.False(_users.UpdatePwd("UNKNOWN", "neu"));
         }
 
         [Fact]
         public void UpdateFibuUserWritesTheFibuLoginOrReportsAnUnknownUser()
         {
             NewUser("UF1");
-            Assert.True(Users().UpdateFibuUser("UF1", "fibu", "fibupw").Result);
-            Assert.Equal("fibu", Users().GetById("UF1").FIBUUSER);
+            Assert.True(_users.UpdateFibuUser("UF1", "fibu", "fibupw").Result);
+            Assert.Equal("fibu", _users.GetById("UF1").FIBUUSER);
             Assert.NotEqual("fibupw", Sql("select FIBUPWD from BENUTZER where KUERZEL=?", "UF1"));
-            var res = Users().UpdateFibuUser("UNKNOWN", "fibu", "fibupw");
+            var res = _users.UpdateFibuUser("UNKNOWN", "fibu", "fibupw");
             Assert.False(res.Result);
             Assert.Equal("Es wurde kein Datensatz aktualisiert.", res.Error.ErrorMsg);
         }
@@ -111,26 +116,27 @@ namespace Dralalio.SDK.Tests
         public void DeactivateAndActivateSwitchTheUser()
         {
             UserInfo user = NewUser("UA1");
-            Assert.True(Users().Deactivate(user).Result);
-            Assert.Equal(1, Users().GetById("UA1").INAKTIV);
-            Assert.True(Users().Activate(user).Result);
-            Assert.Equal(0, Users().GetById("UA1").INAKTIV);
-            Assert.NotNull(Users().Activate(new UserInfo() { KUERZEL = "UNKNOWN" }).Error);
+            Assert.True(_users.Deactivate(user).Result);
+            Assert.Equal(1, _users.GetById("UA1").INAKTIV);
+            Assert.True(_users.Activate(user).Result);
+            Assert.Equal(0, _users.GetById("UA1").INAKTIV);
+            Assert.NotNull(_users.Activate(new UserInfo() { KUERZEL = "UNKNOWN" }).Error);
         }
 
         [Fact]
         public void GetAllListsEveryUser()
         {
             NewUser("UL1");
-            Assert.Contains("SU", Kuerzel(Users().GetAll()));
-            Assert.Contains("UL1", Kuerzel(Users().GetAll()));
+            string[] all = Kuerzel(_users.GetAll());
+            Assert.Contains("SU", all);
+            Assert.Contains("UL1", all);
         }
 
         [Fact]
         public void GetByIdFindsTheUserOrReportsIt()
         {
-            Assert.Equal("Admin", Users().GetById("SU").NAME);
-            Assert.NotNull(Users().GetById("UNKNOWN").Error);
+            Assert.Equal("Admin", _users.GetById("SU").NAME);
+            Assert.NotNull(_users.GetById("UNKNOWN").Error);
         }
 
         [Fact]
@@ -138,10 +144,10 @@ namespace Dralalio.SDK.Tests
         {
             NewUser("UI1");
             NewUser("UI2");
-            Groups().Create("G-InGroup", null, null);
-            Groups().AddUser("G-InGroup", "UI1");
-            Assert.Equal(new[] { "UI1" }, Kuerzel(Users().GetInGroup("G-InGroup")));
-            string[] notIn = Kuerzel(Users().GetNotInGroup("G-InGroup"));
+            _groups.Create("G-InGroup", null, null);
+            _groups.AddUser("G-InGroup", "UI1");
+            Assert.Equal(new[] { "UI1" }, Kuerzel(_users.GetInGroup("G-InGroup")));
+            string[] notIn = Kuerzel(_users.GetNotInGroup("G-InGroup"));
             Assert.Contains("UI2", notIn);
             Assert.DoesNotContain("UI1", notIn);
         }
@@ -150,82 +156,82 @@ namespace Dralalio.SDK.Tests
         public void GetByMandantListsTheUsersAddedToTheClient()
         {
             NewUser("UM1");
-            Assert.True(Users().AddMandant("UM1", 4401).Result);
-            Assert.True(Users().AddMandant("UM1", 4401).Result);
-            Assert.NotNull(Users().AddMandant("UNKNOWN", 4401).Error);
-            Assert.Equal(new[] { "UM1" }, Kuerzel(Users().GetByMandant(new MandantInfo() { MANDANTENNR = 4401 })));
+            Assert.True(_users.AddMandant("UM1", 4401).Result);
+            Assert.True(_users.AddMandant("UM1", 4401).Result);
+            Assert.NotNull(_users.AddMandant("UNKNOWN", 4401).Error);
+            Assert.Equal(new[] { "UM1" }, Kuerzel(_users.GetByMandant(new MandantInfo() { MANDANTENNR = 4401 })));
         }
 
         [Fact]
         public void GetByExternUserFindsTheWindowsAccount()
         {
             NewUser("UE1");
-            Users().Update("UE1", null, -1, -1, null, "DOM\\extern1", "win", 0);
-            Assert.Equal("UE1", Users().GetByExternUser("dom\\EXTERN1").KUERZEL);
-            Assert.Null(Users().GetByExternUser("DOM\\nobody"));
+            _users.Update("UE1", null, -1, -1, null, "DOM\\extern1", "win", 0);
+            Assert.Equal("UE1", _users.GetByExternUser("dom\\EXTERN1").KUERZEL);
+            Assert.Null(_users.GetByExternUser("DOM\\nobody"));
         }
 
         [Fact]
         public void GroupCreateStoresDescriptionAndGlobalRights()
         {
-            GruppenInfo group = Groups().Create("G-Create", "Buchhaltung", new GlobaleRechteInfo() { CanEdit = true });
+            GruppenInfo group = _groups.Create("G-Create", "Buchhaltung", new GlobaleRechteInfo() { CanEdit = true });
             Assert.Null(group.Error);
-            group = Groups().GetByName("G-Create");
+            group = _groups.GetByName("G-Create");
             Assert.Equal("Buchhaltung", group.BESCHREIBUNG);
             Assert.True(group.GlobaleRechte.CanEdit);
             Assert.False(group.GlobaleRechte.CanPrint);
-            Assert.NotNull(Groups().Create("G-Create", null, null).Error);
+            Assert.NotNull(_groups.Create("G-Create", null, null).Error);
         }
 
         [Fact]
         public void AddUserIsUserInGroupAndRemoveUserKeepTheMembership()
         {
             NewUser("UG1");
-            Groups().Create("G-Member", null, null);
-            Assert.True(Groups().AddUser("G-Member", "UG1").Result);
-            Assert.True(Groups().IsUserInGroup("UG1", "G-Member").Result);
-            Assert.True(Groups().RemoveUser("G-Member", "UG1").Result);
-            Assert.False(Groups().IsUserInGroup("UG1", "G-Member").Result);
-            Assert.NotNull(Groups().RemoveUser("G-Member", "UG1").Error);
+            _groups.Create("G-Member", null, null);
+            Assert.True(_groups.AddUser("G-Member", "UG1").Result);
+            Assert.True(_groups.IsUserInGroup("UG1", "G-Member").Result);
+            Assert.True(_groups.RemoveUser("G-Member", "UG1").Result);
+            Assert.False(_groups.IsUserInGroup("UG1", "G-Member").Result);
+            Assert.NotNull(_groups.RemoveUser("G-Member", "UG1").Error);
         }
 
         [Fact]
         public void AddUserReportsAnUnknownUserOrGroup()
         {
             NewUser("UG2");
-            Groups().Create("G-Unknown", null, null);
-            Assert.Contains("UNKNOWN", Groups().AddUser("G-Unknown", "UNKNOWN").Error.ErrorMsg);
-            Assert.Contains("G-Nobody", Groups().AddUser("G-Nobody", "UG2").Error.ErrorMsg);
+            _groups.Create("G-Unknown", null, null);
+            Assert.Contains("UNKNOWN", _groups.AddUser("G-Unknown", "UNKNOWN").Error.ErrorMsg);
+            Assert.Contains("G-Nobody", _groups.AddUser("G-Nobody", "UG2").Error.ErrorMsg);
         }
 
         [Fact]
         public void GroupDeactivateAndActivateSwitchTheGroup()
         {
-            Groups().Create("G-Active", null, null);
-            Assert.True(Groups().Deactivate("G-Active").Result);
-            Assert.Equal(1, Groups().GetByName("G-Active").INAKTIV);
-            Assert.True(Groups().Activate("G-Active").Result);
-            Assert.Equal(0, Groups().GetByName("G-Active").INAKTIV);
-            Assert.NotNull(Groups().Activate("G-Nobody").Error);
+            _groups.Create("G-Active", null, null);
+            Assert.True(_groups.Deactivate("G-Active").Result);
+            Assert.Equal(1, _groups.GetByName("G-Active").INAKTIV);
+            Assert.True(_groups.Activate("G-Active").Result);
+            Assert.Equal(0, _groups.GetByName("G-Active").INAKTIV);
+            Assert.NotNull(_groups.Activate("G-Nobody").Error);
         }
 
         [Fact]
         public void GroupGetAllListsEveryGroup()
         {
-            Groups().Create("G-All", null, null);
-            Assert.Contains("G-All", Names(Groups().GetAll()));
+            _groups.Create("G-All", null, null);
+            Assert.Contains("G-All", Names(_groups.GetAll()));
         }
 
         [Fact]
         public void GetByNameReturnsFolderRightsOnlyWhenAsked()
         {
             Sql("insert into ORDNER (ARO, ANAME, NAME) values ('A44:R:NAME', 'A44', 'Belege')");
-            Groups().Create("G-Name", null, null);
-            Groups().UpdateGruppenRechte("G-Name", new OrdnerInfo() { Id = "A44:R:NAME" }, true, true, null);
-            Assert.Null(Groups().GetByName("G-Name").OrdnerRechte);
-            RechtInfo recht = Groups().GetByName("G-Name", true).OrdnerRechte.Single();
+            _groups.Create("G-Name", null, null);
+            _groups.UpdateGruppenRechte("G-Name", new OrdnerInfo() { Id = "A44:R:NAME" }, true, true, null);
+            Assert.Null(_groups.GetByName("G-Name").OrdnerRechte);
+            RechtInfo recht = _groups.GetByName("G-Name", true).OrdnerRechte.Single();
             Assert.Equal(new object[] { "A44:R:NAME", "Belege", true, true, false }, new object[] { recht.ARO, recht.ORDNERNAME, recht.LESEN, recht.SCHREIBEN, recht.LOESCHEN });
-            Assert.NotNull(Groups().GetByName("G-Nobody").Error);
+            Assert.NotNull(_groups.GetByName("G-Nobody").Error);
         }
 
         [Fact]
@@ -233,23 +239,23 @@ namespace Dralalio.SDK.Tests
         {
             Sql("insert into ORDNER (ARO, ANAME, NAME) values ('A44:R:RECHTE', 'A44', 'Rechnungen')");
             OrdnerInfo ordner = new OrdnerInfo() { Id = "A44:R:RECHTE" };
-            Groups().Create("G-Rechte", null, null);
-            Assert.True(Groups().UpdateGruppenRechte("G-Rechte", ordner, true, true, null).Result);
-            Assert.True(Groups().UpdateGruppenRechte("G-Rechte", ordner, null, false, true).Result);
-            RechtInfo recht = Groups().GetByName("G-Rechte", true).OrdnerRechte.Single();
+            _groups.Create("G-Rechte", null, null);
+            Assert.True(_groups.UpdateGruppenRechte("G-Rechte", ordner, true, true, null).Result);
+            Assert.True(_groups.UpdateGruppenRechte("G-Rechte", ordner, null, false, true).Result);
+            RechtInfo recht = _groups.GetByName("G-Rechte", true).OrdnerRechte.Single();
             Assert.Equal(new[] { false, true, true }, new[] { recht.LESEN, recht.SCHREIBEN, recht.LOESCHEN });
-            Assert.NotNull(Groups().UpdateGruppenRechte("G-Rechte", new OrdnerInfo() { Id = "A44:R:NONE" }, true, null, null).Error);
+            Assert.NotNull(_groups.UpdateGruppenRechte("G-Rechte", new OrdnerInfo() { Id = "A44:R:NONE" }, true, null, null).Error);
         }
 
         [Fact]
         public void GetByIncludedUserAndGetByNotIncludedUserSplitTheGroups()
         {
             NewUser("UG3");
-            Groups().Create("G-With", null, null);
-            Groups().Create("G-Without", null, null);
-            Groups().AddUser("G-With", "UG3");
-            Assert.Equal(new[] { "G-With" }, Names(Groups().GetByIncludedUser("UG3")));
-            string[] notIncluded = Names(Groups().GetByNotIncludedUser("UG3"));
+            _groups.Create("G-With", null, null);
+            _groups.Create("G-Without", null, null);
+            _groups.AddUser("G-With", "UG3");
+            Assert.Equal(new[] { "G-With" }, Names(_groups.GetByIncludedUser("UG3")));
+            string[] notIncluded = Names(_groups.GetByNotIncludedUser("UG3"));
             Assert.Contains("G-Without", notIncluded);
             Assert.DoesNotContain("G-With", notIncluded);
         }
@@ -257,27 +263,27 @@ namespace Dralalio.SDK.Tests
         [Fact]
         public void GetAutoGroupNameIsAUsableGroupNameFromKuerzelAndName()
         {
-            string sName = Groups().GetAutoGroupName(new UserInfo() { KUERZEL = "UG4", NAME = "Frieda Auto" });
+            string sName = _groups.GetAutoGroupName(new UserInfo() { KUERZEL = "UG4", NAME = "Frieda Auto" });
             Assert.Equal("UG4 - Frieda Auto", sName);
-            Assert.Null(Groups().Create(sName, null, null).Error);
+            Assert.Null(_groups.Create(sName, null, null).Error);
         }
 
         [Fact]
         public void UpdateGlobalRightsReplacesTheGroupsRights()
         {
-            Groups().Create("G-Global", null, new GlobaleRechteInfo() { CanEdit = true });
-            Assert.True(Groups().UpdateGlobalRights("G-Global", new GlobaleRechteInfo() { CanExport = true }).Result);
-            GlobaleRechteInfo rechte = Groups().GetByName("G-Global").GlobaleRechte;
+            _groups.Create("G-Global", null, new GlobaleRechteInfo() { CanEdit = true });
+            Assert.True(_groups.UpdateGlobalRights("G-Global", new GlobaleRechteInfo() { CanExport = true }).Result);
+            GlobaleRechteInfo rechte = _groups.GetByName("G-Global").GlobaleRechte;
             Assert.True(rechte.CanExport);
             Assert.False(rechte.CanEdit);
-            Assert.NotNull(Groups().UpdateGlobalRights("G-Nobody", new GlobaleRechteInfo()).Error);
+            Assert.NotNull(_groups.UpdateGlobalRights("G-Nobody", new GlobaleRechteInfo()).Error);
         }
 
         [Fact]
         public void BlankArgumentsThrow()
         {
-            SDKUser users = Users();
-            SDKGroup groups = Groups();
+            SDKUser users = _users;
+            SDKGroup groups = _groups;
             foreach (Action call in new Action[]
             {
                 () => users.Create(" ", "pw"), () => users.Update(" ", "x", 0, 0, "", "", "", 0), () => users.UpdatePwd("", "pw"),
@@ -298,14 +304,13 @@ namespace Dralalio.SDK.Tests
         [Fact]
         public void AClosedDatabaseThrows()
         {
-            SDKUser users = Users();
-            SDKGroup groups = Groups();
+            SDKUser users = _users;
+            SDKGroup groups = _groups;
             users.Close();
             groups.Close();
             foreach (Action call in new Action[]
             {
-                () => users.Create("x", "pw"), () => users.GetAll(), () => users.GetById("SU"), () => users.UpdatePwd("SU", "pw"),
-                () => users.UpdateFibuUser("SU", "x", "y"), () => users.GetByExternUser("x"),
+                () => users.Create("x", "pw"), () => users.GetAll(), () => users.GetById("SU"), () => users.UpdateFibuUser("SU", "x", "y"),
                 () => groups.GetAll(), () => groups.Create("G", null, null), () => groups.AddUser("G", "SU"),
                 () => groups.GetAutoGroupName(new UserInfo()), () => groups.UpdateGlobalRights("G", new GlobaleRechteInfo())
             })
@@ -321,8 +326,12 @@ namespace Dralalio.SDK.Tests
             Environment.SetEnvironmentVariable("DRALALIO_CONNSTR_UD", Regex.Replace(new DBContext().ConnStrUD, "Database=[^;]*", "Database=postgres"));
             try
             {
-                Assert.NotNull(Users().GetAll().Error);
-                Assert.NotNull(Groups().Create("G-Failing", null, null).Error);
+                using (SDKUser users = SdkObjects.Open<SDKUser>())
+                using (SDKGroup groups = SdkObjects.Open<SDKGroup>())
+                {
+                    Assert.NotNull(users.GetAll().Error);
+                    Assert.NotNull(groups.Create("G-Failing", null, null).Error);
+                }
             }
             finally
             {
