@@ -12,6 +12,8 @@ CREATE TABLE MANDANTEN (
     ORT varchar(80),
     USTID varchar(20),
     STEUERNR varchar(20),
+    KNE integer NOT NULL DEFAULT 0,
+    KI_AKTIV smallint NOT NULL DEFAULT 0,
     PRIMARY KEY (MANDANTENNR, KANZLEI, FIBU)
 );
 
@@ -36,6 +38,42 @@ CREATE TABLE SYS_MAND_PREF (
     KANZLEI integer NOT NULL DEFAULT 0,
     NAME varchar(60),
     WERT varchar(255)
+);
+
+-- System settings kept in the database (e.g. the SU flags for new clients) and who set them last.
+CREATE TABLE SYS_EINSTELLUNGEN (
+    NAME varchar(60) PRIMARY KEY,
+    WERT varchar(255),
+    KUERZEL varchar(10),
+    BENUTZER varchar(80)
+);
+
+-- Field settings per client and prefix (UDPFLICHT_: mandatory, UDAKTIV_: active); client 0 holds
+-- the defaults a new client copies.
+CREATE TABLE SYS_MAND_UDFELDER (
+    PREFIX varchar(20) NOT NULL,
+    MANDANT integer NOT NULL,
+    KANZLEI integer NOT NULL DEFAULT 0,
+    FELD varchar(40) NOT NULL,
+    WERT smallint NOT NULL DEFAULT 0,
+    PRIMARY KEY (PREFIX, MANDANT, KANZLEI, FELD)
+);
+
+INSERT INTO SYS_MAND_UDFELDER (PREFIX, MANDANT, KANZLEI, FELD, WERT) VALUES
+    ('UDPFLICHT_', 0, 0, 'BELEGNR', 1), ('UDPFLICHT_', 0, 0, 'BELEGDATUM', 1), ('UDPFLICHT_', 0, 0, 'BETRAG', 1),
+    ('UDPFLICHT_', 0, 0, 'KONTO', 0), ('UDAKTIV_', 0, 0, 'BELEGNR', 1), ('UDAKTIV_', 0, 0, 'BELEGDATUM', 1),
+    ('UDAKTIV_', 0, 0, 'BETRAG', 1), ('UDAKTIV_', 0, 0, 'KONTO', 1);
+
+-- Database log (protocol) entries.
+CREATE TABLE SYS_PROTOKOLL (
+    ID serial PRIMARY KEY,
+    ZEIT timestamp NOT NULL DEFAULT now(),
+    TYP varchar(20) NOT NULL,
+    PROT_ART varchar(40) NOT NULL,
+    KUERZEL varchar(10),
+    BENUTZER varchar(80),
+    MELDUNG text,
+    DOCUID varchar(40)
 );
 
 -- Users and groups

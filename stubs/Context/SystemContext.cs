@@ -62,34 +62,74 @@ namespace Dralalio.Context
             return _owner;
         }
 
+        internal const string AUTO_ADD_NEW_MANDANT_TO_SU = "AutoAddNewMandantToSU";
+        internal const string AUTO_KI_FLAG_FOR_NEW_MANDANT_BY_SU = "AutoKIFlagForNewMandantBySU";
+
+        /// <summary>
+        /// New clients are given to SU as they are created (kept in SYS_EINSTELLUNGEN).
+        /// </summary>
         public bool AutoAddNewMandantToSU_Enabled
         {
-            get { throw new NotImplementedException(); }
+            get { return ReadFlag(AUTO_ADD_NEW_MANDANT_TO_SU); }
         }
 
+        /// <summary>
+        /// New clients of SU are flagged for the KI job server as they are created.
+        /// </summary>
         public bool AutoKIFlagForNewMandantBySU_Enabled
         {
-            get { throw new NotImplementedException(); }
+            get { return ReadFlag(AUTO_KI_FLAG_FOR_NEW_MANDANT_BY_SU); }
         }
 
         public void EnableAutoAddNewMandantToSU(string sKuerzel, string sName)
         {
-            throw new NotImplementedException();
+            WriteFlag(AUTO_ADD_NEW_MANDANT_TO_SU, true, sKuerzel, sName);
         }
 
         public void DisableAutoAddNewMandantToSU(string sKuerzel, string sName)
         {
-            throw new NotImplementedException();
+            WriteFlag(AUTO_ADD_NEW_MANDANT_TO_SU, false, sKuerzel, sName);
         }
 
         public void EnableAutoKIFlagForNewMandantBySU()
         {
-            throw new NotImplementedException();
+            WriteFlag(AUTO_KI_FLAG_FOR_NEW_MANDANT_BY_SU, true, null, null);
         }
 
         public void DisableAutoKIFlagForNewMandantBySU()
         {
-            throw new NotImplementedException();
+            WriteFlag(AUTO_KI_FLAG_FOR_NEW_MANDANT_BY_SU, false, null, null);
+        }
+
+        internal static bool IsFlagSet(string sName, OdbcConnection con)
+        {
+            OdbcCommand cmd = new OdbcCommand("select WERT from SYS_EINSTELLUNGEN where NAME=?", con);
+            cmd.Parameters.AddWithValue("", sName);
+            return cmd.ExecuteScalar() as string == "1";
+        }
+
+        private bool ReadFlag(string sName)
+        {
+            using (OdbcConnection con = new OdbcConnection(DBContext.ConnStrUD))
+            {
+                con.Open();
+                return IsFlagSet(sName, con);
+            }
+        }
+
+        private void WriteFlag(string sName, bool bValue, string sKuerzel, string sUserName)
+        {
+            using (OdbcConnection con = new OdbcConnection(DBContext.ConnStrUD))
+            {
+                con.Open();
+                OdbcCommand cmd = new OdbcCommand("insert into SYS_EINSTELLUNGEN (NAME, WERT, KUERZEL, BENUTZER) values (?, ?, ?, ?)"
+                                                  + " on conflict (NAME) do update set WERT=excluded.WERT, KUERZEL=excluded.KUERZEL, BENUTZER=excluded.BENUTZER", con);
+                cmd.Parameters.AddWithValue("", sName);
+                cmd.Parameters.AddWithValue("", bValue ? "1" : "0");
+                cmd.Parameters.AddWithValue("", (object)sKuerzel ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("", (object)sUserName ?? DBNull.Value);
+                cmd.ExecuteNonQuery();
+            }
         }
 
         public void SaveFieldValidationMode(bool enable)
@@ -115,11 +155,20 @@ namespace Dralalio.Context
     public class CUDFeldContext
     {
         /// <summary>
-        /// Sets up the field settings with the given prefix for a new client.
+        /// Sets up the field settings with the given prefix for a new client: the defaults of
+        /// client 0 are copied to it, settings the client already has stay as they are.
         /// </summary>
         public CUDFeldContext(string sPrefix, int nMandNr, int nGes, CSystemContext baseSystemContext, OdbcConnection con)
         {
-            throw new NotImplementedException();
+            OdbcCommand cmd = new OdbcCommand("insert into SYS_MAND_UDFELDER (PREFIX, MANDANT, KANZLEI, FELD, WERT) select PREFIX, ?, ?, FELD, WERT"
+                                              + " from SYS_MAND_UDFELDER D where D.PREFIX=? and D.MANDANT=0 and D.KANZLEI=0 and not exists (select 1 from SYS_MAND_UDFELDER F"
+                                              + " where F.PREFIX=D.PREFIX and F.MANDANT=? and F.KANZLEI=? and F.FELD=D.FELD)", con);
+            cmd.Parameters.AddWithValue("", nMandNr);
+            cmd.Parameters.AddWithValue("", nGes);
+            cmd.Parameters.AddWithValue("", sPrefix);
+            cmd.Parameters.AddWithValue("", nMandNr);
+            cmd.Parameters.AddWithValue("", nGes);
+            cmd.ExecuteNonQuery();
         }
     }
 }

@@ -1,5 +1,6 @@
 // Replacement for the product's database log (UAManagement.Logging).
 using System;
+using System.Data.Odbc;
 using Dralalio.Context;
 
 namespace UAManagement.Logging
@@ -18,9 +19,24 @@ namespace UAManagement.Logging
 
     public static class CLogger
     {
+        /// <summary>
+        /// Writes a row to SYS_PROTOKOLL on the context's database; without a context a fresh
+        /// system context names the database.
+        /// </summary>
         public static void WriteDBLogEntry(LogEntryType type, CSystemContext sysContext, string sKuerzel, string sUserName, PROT_ART protArt, string sMessage, string sDocUID)
         {
-            throw new NotImplementedException();
+            using (OdbcConnection con = new OdbcConnection((sysContext ?? new CSystemContext()).Data.DBContext.ConnStrUD))
+            {
+                con.Open();
+                OdbcCommand cmd = new OdbcCommand("insert into SYS_PROTOKOLL (TYP, PROT_ART, KUERZEL, BENUTZER, MELDUNG, DOCUID) values (?, ?, ?, ?, ?, ?)", con);
+                cmd.Parameters.AddWithValue("", type.ToString());
+                cmd.Parameters.AddWithValue("", protArt.ToString());
+                cmd.Parameters.AddWithValue("", (object)sKuerzel ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("", (object)sUserName ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("", (object)sMessage ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("", (object)sDocUID ?? DBNull.Value);
+                cmd.ExecuteNonQuery();
+            }
         }
     }
 }
