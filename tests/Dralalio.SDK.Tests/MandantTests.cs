@@ -169,14 +169,17 @@ namespace Dralalio.SDK.Tests
         public void SetMandantAccessForUserGrantsTheFibusInvoiceFolders()
         {
             Assert.Null(Open<SDKUser>(FIBU.Keine).Create("MT2", "Zugriff Tester", "geheim").Error);
-            foreach ((FIBU fibu, int nMandNr, int nFolders) in new[] { (FIBU.Wintares, 5701, 2), (FIBU.Diamant, 5702, 1), (FIBU.Keine, 5703, 0) })
+            // Wintares names the incoming and outgoing folders that a client gets under KANBU.
+            foreach ((FIBU fibu, FIBU anlage, int nMandNr, int nFolders) in new[] { (FIBU.Wintares, FIBU.KANBU, 5701, 2), (FIBU.Diamant, FIBU.Diamant, 5702, 1), (FIBU.Keine, FIBU.Keine, 5703, 0) })
             {
+                Open<SDKMandant>(anlage).Create(nMandNr);
                 BoolResult res = Open<SDKUser>(fibu).SetMandantAccessForUser("MT2", nMandNr);
                 Assert.True(res.Result, res.Error?.ErrorMsg);
                 Assert.Equal(nFolders, Scalar("select count(*) from ORDNERRECHTE where KUERZEL='MT2' and ARO like ?", $"MANDANTEN:{nMandNr:00000000}:%"));
                 Assert.Equal(nFolders == 0 ? 0 : 1, Scalar("select count(distinct KUERZEL) from MANDANTENRECHTE where KUERZEL='MT2' and MANDANT=?", nMandNr));
             }
-            Assert.False(Open<SDKUser>(FIBU.Diamant).SetMandantAccessForUser("MT9", 5704).Result);
+            Assert.False(Open<SDKUser>(FIBU.Diamant).SetMandantAccessForUser("MT9", 5702).Result);
+            Assert.False(Open<SDKUser>(FIBU.Diamant).SetMandantAccessForUser("MT2", 5704).Result);
         }
     }
 }
