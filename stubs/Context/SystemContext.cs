@@ -4,6 +4,7 @@ using System;
 using System.Data.Odbc;
 using System.Globalization;
 using common_cs;
+using UAManagement;
 
 namespace Dralalio.Context
 {
@@ -103,9 +104,7 @@ namespace Dralalio.Context
 
         internal static bool IsFlagSet(string sName, OdbcConnection con)
         {
-            OdbcCommand cmd = new OdbcCommand("select WERT from SYS_EINSTELLUNGEN where NAME=?", con);
-            cmd.Parameters.AddWithValue("", sName);
-            return cmd.ExecuteScalar() as string == "1";
+            return Sql.Scalar(con, "select WERT from SYS_EINSTELLUNGEN where NAME=?", sName) as string == "1";
         }
 
         private bool ReadFlag(string sName)
@@ -122,13 +121,9 @@ namespace Dralalio.Context
             using (OdbcConnection con = new OdbcConnection(DBContext.ConnStrUD))
             {
                 con.Open();
-                OdbcCommand cmd = new OdbcCommand("insert into SYS_EINSTELLUNGEN (NAME, WERT, KUERZEL, BENUTZER) values (?, ?, ?, ?)"
-                                                  + " on conflict (NAME) do update set WERT=excluded.WERT, KUERZEL=excluded.KUERZEL, BENUTZER=excluded.BENUTZER", con);
-                cmd.Parameters.AddWithValue("", sName);
-                cmd.Parameters.AddWithValue("", bValue ? "1" : "0");
-                cmd.Parameters.AddWithValue("", (object)sKuerzel ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("", (object)sUserName ?? DBNull.Value);
-                cmd.ExecuteNonQuery();
+                Sql.Execute(con, "insert into SYS_EINSTELLUNGEN (NAME, WERT, KUERZEL, BENUTZER) values (?, ?, ?, ?)"
+                                 + " on conflict (NAME) do update set WERT=excluded.WERT, KUERZEL=excluded.KUERZEL, BENUTZER=excluded.BENUTZER",
+                            sName, bValue ? "1" : "0", sKuerzel, sUserName);
             }
         }
 
@@ -165,15 +160,10 @@ namespace Dralalio.Context
         /// </summary>
         public CUDFeldContext(string sPrefix, int nMandNr, int nGes, CSystemContext baseSystemContext, OdbcConnection con)
         {
-            OdbcCommand cmd = new OdbcCommand("insert into SYS_MAND_UDFELDER (PREFIX, MANDANT, KANZLEI, FELD, WERT) select PREFIX, ?, ?, FELD, WERT"
-                                              + " from SYS_MAND_UDFELDER D where D.PREFIX=? and D.MANDANT=0 and D.KANZLEI=0 and not exists (select 1 from SYS_MAND_UDFELDER F"
-                                              + " where F.PREFIX=D.PREFIX and F.MANDANT=? and F.KANZLEI=? and F.FELD=D.FELD)", con);
-            cmd.Parameters.AddWithValue("", nMandNr);
-            cmd.Parameters.AddWithValue("", nGes);
-            cmd.Parameters.AddWithValue("", sPrefix);
-            cmd.Parameters.AddWithValue("", nMandNr);
-            cmd.Parameters.AddWithValue("", nGes);
-            cmd.ExecuteNonQuery();
+            Sql.Execute(con, "insert into SYS_MAND_UDFELDER (PREFIX, MANDANT, KANZLEI, FELD, WERT) select PREFIX, ?, ?, FELD, WERT"
+                             + " from SYS_MAND_UDFELDER D where D.PREFIX=? and D.MANDANT=0 and D.KANZLEI=0 and not exists (select 1 from SYS_MAND_UDFELDER F"
+                             + " where F.PREFIX=D.PREFIX and F.MANDANT=? and F.KANZLEI=? and F.FELD=D.FELD)",
+                        nMandNr, nGes, sPrefix, nMandNr, nGes);
         }
     }
 }

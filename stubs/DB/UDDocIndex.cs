@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
 using Dralalio.Context;
+using UAManagement;
 
 namespace Dralalio.DB
 {
@@ -70,7 +71,7 @@ namespace Dralalio.DB
 
             using (OdbcConnection con = Open(_sysContext))
             {
-                OdbcCommand cmd = Command(con, null, "select PARENT_DOCUID, ARO from SYS_DOCINDEX where DOCUID=?", sDocUID);
+                OdbcCommand cmd = Sql.Command(con, "select PARENT_DOCUID, ARO from SYS_DOCINDEX where DOCUID=?", sDocUID);
                 using (OdbcDataReader odr = cmd.ExecuteReader())
                 {
                     if (!odr.Read())
@@ -79,14 +80,14 @@ namespace Dralalio.DB
                     FolderNameIntern = odr["ARO"] as string;
                 }
 
-                cmd = Command(con, null, "select NAME, WERT from SYS_DOCINDEX_FELDER where DOCUID=?", sDocUID);
+                cmd = Sql.Command(con, "select NAME, WERT from SYS_DOCINDEX_FELDER where DOCUID=?", sDocUID);
                 using (OdbcDataReader odr = cmd.ExecuteReader())
                 {
                     while (odr.Read())
                         IndexFields[odr.GetString(0)] = odr["WERT"] as string;
                 }
 
-                cmd = Command(con, null, "select SPLITNR, GKONTO, KOST1, KOST2, SL_BU, NETTO, BRUTTO, MWST, BUTEXT from SYS_BU_SPLIT where HEFT_ID=? order by ID", sDocUID);
+                cmd = Sql.Command(con, "select SPLITNR, GKONTO, KOST1, KOST2, SL_BU, NETTO, BRUTTO, MWST, BUTEXT from SYS_BU_SPLIT where HEFT_ID=? order by ID", sDocUID);
                 using (OdbcDataReader odr = cmd.ExecuteReader())
                 {
                     while (odr.Read())
@@ -127,19 +128,19 @@ namespace Dralalio.DB
             using (OdbcConnection con = Open(sysContext))
             using (OdbcTransaction tx = con.BeginTransaction())
             {
-                Command(con, tx, "delete from SYS_BU_SPLIT where HEFT_ID=?", docUID).ExecuteNonQuery();
-                Command(con, tx, "delete from SYS_DOCINDEX where DOCUID=?", docUID).ExecuteNonQuery();
-                Command(con, tx, "insert into SYS_DOCINDEX(DOCUID, PARENT_DOCUID, ARO) values (?,?,?)",
-                        docUID, ParentDocUID, FolderNameIntern).ExecuteNonQuery();
+                Sql.Command(con, tx, "delete from SYS_BU_SPLIT where HEFT_ID=?", docUID).ExecuteNonQuery();
+                Sql.Command(con, tx, "delete from SYS_DOCINDEX where DOCUID=?", docUID).ExecuteNonQuery();
+                Sql.Command(con, tx, "insert into SYS_DOCINDEX(DOCUID, PARENT_DOCUID, ARO) values (?,?,?)",
+                            docUID, ParentDocUID, FolderNameIntern).ExecuteNonQuery();
                 foreach (KeyValuePair<string, string> field in IndexFields)
                 {
-                    Command(con, tx, "insert into SYS_DOCINDEX_FELDER(DOCUID, NAME, WERT) values (?,?,?)",
-                            docUID, field.Key, field.Value).ExecuteNonQuery();
+                    Sql.Command(con, tx, "insert into SYS_DOCINDEX_FELDER(DOCUID, NAME, WERT) values (?,?,?)",
+                                docUID, field.Key, field.Value).ExecuteNonQuery();
                 }
                 foreach (dSBewegungsDaten.SYS_BU_SPLITRow row in Sys_bu_SplitDataTable)
                 {
-                    Command(con, tx, "insert into SYS_BU_SPLIT(HEFT_ID, SPLITNR, GKONTO, KOST1, KOST2, SL_BU, NETTO, BRUTTO, MWST, BUTEXT) values (?,?,?,?,?,?,?,?,?,?)",
-                            docUID, row.SPLITNR, row.GKONTO, row.KOST1, row.KOST2, row.SL_BU, row.NETTO, row.BRUTTO, row.MWST, row.BUTEXT).ExecuteNonQuery();
+                    Sql.Command(con, tx, "insert into SYS_BU_SPLIT(HEFT_ID, SPLITNR, GKONTO, KOST1, KOST2, SL_BU, NETTO, BRUTTO, MWST, BUTEXT) values (?,?,?,?,?,?,?,?,?,?)",
+                                docUID, row.SPLITNR, row.GKONTO, row.KOST1, row.KOST2, row.SL_BU, row.NETTO, row.BRUTTO, row.MWST, row.BUTEXT).ExecuteNonQuery();
                 }
                 tx.Commit();
             }
@@ -154,8 +155,8 @@ namespace Dralalio.DB
             using (OdbcConnection con = Open(_sysContext))
             using (OdbcTransaction tx = con.BeginTransaction())
             {
-                Command(con, tx, "delete from SYS_BU_SPLIT where HEFT_ID=?", docUID).ExecuteNonQuery();
-                int deleted = Command(con, tx, "delete from SYS_DOCINDEX where DOCUID=?", docUID).ExecuteNonQuery();
+                Sql.Command(con, tx, "delete from SYS_BU_SPLIT where HEFT_ID=?", docUID).ExecuteNonQuery();
+                int deleted = Sql.Command(con, tx, "delete from SYS_DOCINDEX where DOCUID=?", docUID).ExecuteNonQuery();
                 tx.Commit();
                 return deleted > 0;
             }
@@ -163,17 +164,7 @@ namespace Dralalio.DB
 
         private static OdbcConnection Open(CSystemContext sysContext)
         {
-            OdbcConnection con = new OdbcConnection(sysContext.Data.DBContext.ConnStrUD);
-            con.Open();
-            return con;
-        }
-
-        private static OdbcCommand Command(OdbcConnection con, OdbcTransaction tx, string sql, params object[] values)
-        {
-            OdbcCommand cmd = new OdbcCommand(sql, con, tx);
-            foreach (object value in values)
-                cmd.Parameters.AddWithValue("", value ?? DBNull.Value);
-            return cmd;
+            return Sql.Open(sysContext.Data.DBContext.ConnStrUD);
         }
     }
 }

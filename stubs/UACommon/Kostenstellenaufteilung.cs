@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using UAManagement;
 
 namespace Dralalio.UACommon.Kostenstellenaufteilung
 {
@@ -22,9 +23,7 @@ namespace Dralalio.UACommon.Kostenstellenaufteilung
         public static List<KostenstellenaufteilungInfo> GetByDocUID(string sDocUID, OdbcConnection con)
         {
             List<KostenstellenaufteilungInfo> list = new List<KostenstellenaufteilungInfo>();
-            OdbcCommand cmd = new OdbcCommand("select KOST1, KOST2, BETRAG from SYS_KOSTENSTELLENAUFTEILUNG where DOCUID=? order by ID", con);
-            cmd.Parameters.AddWithValue("", sDocUID);
-            using (OdbcDataReader odr = cmd.ExecuteReader())
+            using (OdbcDataReader odr = Sql.Command(con, "select KOST1, KOST2, BETRAG from SYS_KOSTENSTELLENAUFTEILUNG where DOCUID=? order by ID", sDocUID).ExecuteReader())
             {
                 while (odr.Read())
                 {

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
 using System.Xml;
+using UAManagement;
 using UAManagement.Fibu;
 
 namespace UAManagement.Fibu
@@ -95,8 +96,8 @@ namespace Dralalio.UACommonUD
         public static ZUGFeRDVorschlagFelderInfo GetVorschlagFelderInfoById(int nMandNr, int nKanzlei, int nBetriebNr, int nFibu, OdbcConnection con)
         {
             ZUGFeRDVorschlagFelderInfo info;
-            OdbcCommand cmd = Command("select USE_GKONTO, USE_KOST1, USE_KOST2, USE_SL_BU from SYS_ZUGFERD_VORSCHLAG"
-                + " where MANDNR=? and KANZLEI=? and BETRIEBNR=? and FIBU=?", con, nMandNr, nKanzlei, nBetriebNr, nFibu);
+            OdbcCommand cmd = Sql.Command(con, "select USE_GKONTO, USE_KOST1, USE_KOST2, USE_SL_BU from SYS_ZUGFERD_VORSCHLAG"
+                + " where MANDNR=? and KANZLEI=? and BETRIEBNR=? and FIBU=?", nMandNr, nKanzlei, nBetriebNr, nFibu);
             using (OdbcDataReader odr = cmd.ExecuteReader())
             {
                 if (!odr.Read())
@@ -111,8 +112,8 @@ namespace Dralalio.UACommonUD
             }
 
             List<ZUGFeRDKontierungsInfo> rules = new List<ZUGFeRDKontierungsInfo>();
-            cmd = Command("select STEUERART, STEUERKATEGORIE, MWST, GKONTO, KOST1, KOST2, SL_BU from SYS_ZUGFERD_KONTIERUNG"
-                + " where MANDNR=? and KANZLEI=? and BETRIEBNR=? and FIBU=? order by ID", con, nMandNr, nKanzlei, nBetriebNr, nFibu);
+            cmd = Sql.Command(con, "select STEUERART, STEUERKATEGORIE, MWST, GKONTO, KOST1, KOST2, SL_BU from SYS_ZUGFERD_KONTIERUNG"
+                + " where MANDNR=? and KANZLEI=? and BETRIEBNR=? and FIBU=? order by ID", nMandNr, nKanzlei, nBetriebNr, nFibu);
             using (OdbcDataReader odr = cmd.ExecuteReader())
             {
                 while (odr.Read())
@@ -135,18 +136,9 @@ namespace Dralalio.UACommonUD
 
         private static long FindLieferant(int nMandNr, int nKanzlei, int nBetriebNr, string sColumn, string sValue, OdbcConnection con)
         {
-            OdbcCommand cmd = Command("select NR from LIEFERANTEN where MANDNR=? and KANZLEI=? and BETRIEBNR=? and " + sColumn + "=? order by NR",
-                                      con, nMandNr, nKanzlei, nBetriebNr, sValue);
-            object nr = cmd.ExecuteScalar();
+            object nr = Sql.Scalar(con, "select NR from LIEFERANTEN where MANDNR=? and KANZLEI=? and BETRIEBNR=? and " + sColumn + "=? order by NR",
+                                   nMandNr, nKanzlei, nBetriebNr, sValue);
             return nr == null || nr is DBNull ? -1 : Convert.ToInt64(nr);
-        }
-
-        private static OdbcCommand Command(string sql, OdbcConnection con, params object[] values)
-        {
-            OdbcCommand cmd = new OdbcCommand(sql, con);
-            foreach (object value in values)
-                cmd.Parameters.AddWithValue("", value);
-            return cmd;
         }
     }
 }

@@ -85,7 +85,7 @@ namespace UAManagement.Archiv
                 return new ArchivInfo { Error = new CManageError("Es ist keine freie Archiv-ID mehr vorhanden.") };
             }
 
-            ArchivSql.Execute("insert into ARCHIVE (ARO, NAME, BESCHREIBUNG) values (?, ?, ?)", con, sARO, sName, sBeschreibung);
+            Sql.Execute(con, "insert into ARCHIVE (ARO, NAME, BESCHREIBUNG) values (?, ?, ?)", sARO, sName, sBeschreibung);
             return GetById(sARO, con, false, false, false, false);
         }
 
@@ -94,10 +94,10 @@ namespace UAManagement.Archiv
         /// </summary>
         public static CManageError Delete(string sARO, DBType dbType, FIBU fibu, OdbcConnection con)
         {
-            ArchivSql.Execute("delete from ORDNERRECHTE where ARO in (select ARO from ORDNER where ANAME=?)", con, sARO);
-            ArchivSql.Execute("delete from ORDNER where ANAME=?", con, sARO);
-            ArchivSql.Execute("delete from REGALE where ANAME=?", con, sARO);
-            if (ArchivSql.Execute("delete from ARCHIVE where ARO=?", con, sARO) == 0)
+            Sql.Execute(con, "delete from ORDNERRECHTE where ARO in (select ARO from ORDNER where ANAME=?)", sARO);
+            Sql.Execute(con, "delete from ORDNER where ANAME=?", sARO);
+            Sql.Execute(con, "delete from REGALE where ANAME=?", sARO);
+            if (Sql.Execute(con, "delete from ARCHIVE where ARO=?", sARO) == 0)
             {
                 return new CManageError(string.Format("Das Archiv {0} existiert nicht.", sARO));
             }
@@ -110,15 +110,15 @@ namespace UAManagement.Archiv
         /// </summary>
         public static bool IsAllowedModify(string sARO, string connStr)
         {
-            using (OdbcConnection con = ArchivSql.Open(connStr))
+            using (OdbcConnection con = Sql.Open(connStr))
             {
-                return ArchivSql.Count("select count(*) from ARCHIVE where ARO=? and SYSTEM<>0", con, sARO) == 0;
+                return Sql.Count(con, "select count(*) from ARCHIVE where ARO=? and SYSTEM<>0", sARO) == 0;
             }
         }
 
         public static CManageError Rename(string sARO, string sNewName, OdbcConnection con)
         {
-            if (ArchivSql.Execute("update ARCHIVE set NAME=? where ARO=?", con, sNewName, sARO) == 0)
+            if (Sql.Execute(con, "update ARCHIVE set NAME=? where ARO=?", sNewName, sARO) == 0)
             {
                 return new CManageError(string.Format("Das Archiv {0} existiert nicht.", sARO));
             }
@@ -180,7 +180,7 @@ namespace UAManagement.Archiv
         private static List<ArchivInfo> ReadAll(string sWhere, OdbcConnection con, params object[] aWerte)
         {
             List<ArchivInfo> oArchive = new List<ArchivInfo>();
-            using (OdbcDataReader reader = ArchivSql.Command("select ARO, NAME, BESCHREIBUNG, ANLAGEDATUM from ARCHIVE " + sWhere + " order by ARO", con, aWerte).ExecuteReader())
+            using (OdbcDataReader reader = Sql.Command(con, "select ARO, NAME, BESCHREIBUNG, ANLAGEDATUM from ARCHIVE " + sWhere + " order by ARO", aWerte).ExecuteReader())
             {
                 while (reader.Read())
                 {
@@ -200,7 +200,7 @@ namespace UAManagement.Archiv
         private static void ReadRegale(ArchivInfo oArchiv, bool bMitOrdnern, OdbcConnection con)
         {
             oArchiv.Regale = new List<RegalInfo>();
-            using (OdbcDataReader reader = ArchivSql.Command("select REGAL, NAME from REGALE where ANAME=? order by REGAL", con, oArchiv.ARO).ExecuteReader())
+            using (OdbcDataReader reader = Sql.Command(con, "select REGAL, NAME from REGALE where ANAME=? order by REGAL", oArchiv.ARO).ExecuteReader())
             {
                 while (reader.Read())
                 {
@@ -249,7 +249,7 @@ namespace UAManagement.Archiv
             string sFehler = null;
             if (sId.Length > 62 || sOrdnerName.Contains(":"))
                 sFehler = string.Format("Aus dem Namen '{0}' lässt sich keine Ordner-ID bilden (höchstens 62 Zeichen, ohne ':').", sOrdnerName);
-            else if (ArchivSql.Count("select count(*) from ARCHIVE where ARO=?", con, regalInfo.ArchivId) == 0)
+            else if (Sql.Count(con, "select count(*) from ARCHIVE where ARO=?", regalInfo.ArchivId) == 0)
                 sFehler = string.Format("Das Archiv {0} existiert nicht.", regalInfo.ArchivId);
             else if (GetById(sId, con, false, false, false, false) != null)
                 sFehler = string.Format("Der Ordner {0} existiert bereits.", sId);
@@ -285,15 +285,15 @@ namespace UAManagement.Archiv
         /// </summary>
         public static bool IsAllowedModify(string sId, string connStr)
         {
-            using (OdbcConnection con = ArchivSql.Open(connStr))
+            using (OdbcConnection con = Sql.Open(connStr))
             {
-                return ArchivSql.Count("select count(*) from ORDNER where ARO=? and SYSTEM<>0", con, sId) == 0;
+                return Sql.Count(con, "select count(*) from ORDNER where ARO=? and SYSTEM<>0", sId) == 0;
             }
         }
 
         public static CManageError Rename(string sId, string sNewDescription, DBType dbType, OdbcConnection con)
         {
-            if (ArchivSql.Execute("update ORDNER set NAME=? where ARO=?", con, sNewDescription, sId) == 0)
+            if (Sql.Execute(con, "update ORDNER set NAME=? where ARO=?", sNewDescription, sId) == 0)
             {
                 return new CManageError(string.Format("Der Ordner {0} existiert nicht.", sId));
             }
@@ -308,9 +308,9 @@ namespace UAManagement.Archiv
         {
             string[] aNamen = sPath.Split(new[] { ':' }, 3);
             object oId = aNamen.Length < 3 ? null
-                : ArchivSql.Command("select ORDNER.ARO from ORDNER inner join ARCHIVE on ARCHIVE.ARO=ORDNER.ANAME " +
-                                    "inner join REGALE on REGALE.ANAME=ORDNER.ANAME and REGALE.REGAL=split_part(ORDNER.ARO, ':', 2) " +
-                                    "where ARCHIVE.NAME=? and REGALE.NAME=? and ORDNER.NAME=?", con, aNamen).ExecuteScalar();
+                : Sql.Scalar(con, "select ORDNER.ARO from ORDNER inner join ARCHIVE on ARCHIVE.ARO=ORDNER.ANAME " +
+                                  "inner join REGALE on REGALE.ANAME=ORDNER.ANAME and REGALE.REGAL=split_part(ORDNER.ARO, ':', 2) " +
+                                  "where ARCHIVE.NAME=? and REGALE.NAME=? and ORDNER.NAME=?", aNamen);
             if (oId == null)
             {
                 return new ResultAt<string> { Error = new CManageError(string.Format("Der Ordner {0} existiert nicht.", sPath)) };
@@ -334,13 +334,13 @@ namespace UAManagement.Archiv
         {
             const string sKopien = "select ARO from ORDNER where ANAME=? and split_part(ARO, ':', 3)=? and ARO<>? and SYSTEM=0";
             object[] aWerte = { MandantenArchiv, ordnerInfo.Id.Split(':')[2], ordnerInfo.Id };
-            if (ArchivSql.Count("select count(*) from SYS_SUCHTAB where ARO in (" + sKopien + ")", con, aWerte) > 0)
+            if (Sql.Count(con, "select count(*) from SYS_SUCHTAB where ARO in (" + sKopien + ")", aWerte) > 0)
             {
                 return new BoolResult(false, "Der Basisordner kann nicht gelöscht werden, da Mandantenordner zu ihm Dokumente enthalten.");
             }
 
-            ArchivSql.Execute("delete from ORDNERRECHTE where ARO in (" + sKopien + ")", con, aWerte);
-            ArchivSql.Execute("delete from ORDNER where ARO in (" + sKopien + ")", con, aWerte);
+            Sql.Execute(con, "delete from ORDNERRECHTE where ARO in (" + sKopien + ")", aWerte);
+            Sql.Execute(con, "delete from ORDNER where ARO in (" + sKopien + ")", aWerte);
             return new BoolResult();
         }
 
@@ -349,8 +349,8 @@ namespace UAManagement.Archiv
         /// </summary>
         public static CManageError Delete(OrdnerInfo ordnerInfo, DBType dbType, FIBU fibu, OdbcConnection con)
         {
-            ArchivSql.Execute("delete from ORDNERRECHTE where ARO=?", con, ordnerInfo.Id);
-            if (ArchivSql.Execute("delete from ORDNER where ARO=?", con, ordnerInfo.Id) == 0)
+            Sql.Execute(con, "delete from ORDNERRECHTE where ARO=?", ordnerInfo.Id);
+            if (Sql.Execute(con, "delete from ORDNER where ARO=?", ordnerInfo.Id) == 0)
             {
                 return new CManageError(string.Format("Der Ordner {0} existiert nicht.", ordnerInfo.Id));
             }
@@ -385,8 +385,8 @@ namespace UAManagement.Archiv
             }
 
             List<FolderTypeInfo> oTypen = new List<FolderTypeInfo>();
-            using (OdbcConnection con = ArchivSql.Open(connStr))
-            using (OdbcDataReader reader = ArchivSql.Command(sSql, con, oWerte.ToArray()).ExecuteReader())
+            using (OdbcConnection con = Sql.Open(connStr))
+            using (OdbcDataReader reader = Sql.Command(con, sSql, oWerte.ToArray()).ExecuteReader())
             {
                 while (reader.Read())
                 {
@@ -421,18 +421,18 @@ namespace UAManagement.Archiv
         {
             string[] aTeile = sId.Split(':');
             InsertRegal(aTeile[0], aTeile[1], sRegalName, con);
-            ArchivSql.Execute("insert into ORDNER (ARO, ANAME, NAME, SYSTEM) values (?, ?, ?, ?) on conflict do nothing", con, sId, aTeile[0], sName, nSystem);
+            Sql.Execute(con, "insert into ORDNER (ARO, ANAME, NAME, SYSTEM) values (?, ?, ?, ?) on conflict do nothing", sId, aTeile[0], sName, nSystem);
         }
 
         internal static void InsertRegal(string sARO, string sRegal, string sName, OdbcConnection con)
         {
-            ArchivSql.Execute("insert into REGALE (ANAME, REGAL, NAME) values (?, ?, ?) on conflict do nothing", con, sARO, sRegal, sName);
+            Sql.Execute(con, "insert into REGALE (ANAME, REGAL, NAME) values (?, ?, ?) on conflict do nothing", sARO, sRegal, sName);
         }
 
         internal static List<OrdnerInfo> ReadAll(string sWhere, OdbcConnection con, params object[] aWerte)
         {
             List<OrdnerInfo> oOrdner = new List<OrdnerInfo>();
-            using (OdbcDataReader reader = ArchivSql.Command("select ARO, ANAME, NAME, split_part(ARO, ':', 2) from ORDNER where " + sWhere + " order by ARO", con, aWerte).ExecuteReader())
+            using (OdbcDataReader reader = Sql.Command(con, "select ARO, ANAME, NAME, split_part(ARO, ':', 2) from ORDNER where " + sWhere + " order by ARO", aWerte).ExecuteReader())
             {
                 while (reader.Read())
                 {
@@ -480,38 +480,7 @@ namespace UAManagement.Archiv
 
         internal static void CreateMandantenArchiv(OdbcConnection con)
         {
-            ArchivSql.Execute("insert into ARCHIVE (ARO, NAME, SYSTEM) values (?, ?, 1) on conflict do nothing", con, Ordner.MandantenArchiv, "Mandanten");
-        }
-    }
-
-    internal static class ArchivSql
-    {
-        internal static OdbcCommand Command(string sSql, OdbcConnection con, params object[] aWerte)
-        {
-            OdbcCommand cmd = new OdbcCommand(sSql, con);
-            foreach (object oWert in aWerte)
-            {
-                cmd.Parameters.AddWithValue("", oWert);
-            }
-
-            return cmd;
-        }
-
-        internal static int Execute(string sSql, OdbcConnection con, params object[] aWerte)
-        {
-            return Command(sSql, con, aWerte).ExecuteNonQuery();
-        }
-
-        internal static int Count(string sSql, OdbcConnection con, params object[] aWerte)
-        {
-            return Convert.ToInt32(Command(sSql, con, aWerte).ExecuteScalar());
-        }
-
-        internal static OdbcConnection Open(string connStr)
-        {
-            OdbcConnection con = new OdbcConnection(connStr);
-            con.Open();
-            return con;
+            Sql.Execute(con, "insert into ARCHIVE (ARO, NAME, SYSTEM) values (?, ?, 1) on conflict do nothing", Ordner.MandantenArchiv, "Mandanten");
         }
     }
 }

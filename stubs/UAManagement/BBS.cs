@@ -97,46 +97,6 @@ namespace UAManagement.BBS
         public CManageError Error { get; set; }
     }
 
-    internal static class BBSSql
-    {
-        public static OdbcCommand Cmd(OdbcConnection con, string sSql, params object[] values)
-        {
-            OdbcCommand cmd = new OdbcCommand(sSql, con);
-            foreach (object value in values)
-                cmd.Parameters.AddWithValue("", value ?? DBNull.Value);
-            return cmd;
-        }
-
-        public static int Exec(OdbcConnection con, string sSql, params object[] values)
-        {
-            using (OdbcCommand cmd = Cmd(con, sSql, values))
-                return cmd.ExecuteNonQuery();
-        }
-
-        public static bool Exists(OdbcConnection con, string sSql, params object[] values)
-        {
-            using (OdbcCommand cmd = Cmd(con, sSql, values))
-                return cmd.ExecuteScalar() != null;
-        }
-
-        public static List<T> Read<T>(OdbcConnection con, Func<IDataRecord, T> read, string sSql, params object[] values)
-        {
-            List<T> list = new List<T>();
-            using (OdbcCommand cmd = Cmd(con, sSql, values))
-            using (OdbcDataReader reader = cmd.ExecuteReader())
-            {
-                while (reader.Read())
-                    list.Add(read(reader));
-            }
-            return list;
-        }
-
-        public static string Str(IDataRecord r, int i)
-        {
-            return r.IsDBNull(i) ? null : r.GetString(i);
-        }
-    }
-
     public static class User
     {
         /// <summary>
@@ -146,19 +106,19 @@ namespace UAManagement.BBS
 
         private static List<UserInfo> Read(OdbcConnection con, string sWhere, params object[] values)
         {
-            return BBSSql.Read(con, r => new UserInfo()
+            return Sql.Read(con, "select KUERZEL, NAME, EMAIL, USE_WIN_ACC, REQUEST_PASS, WIN_KTO_NAME, WIN_KTO_PASSWD, INAKTIV, FIBUUSER from BENUTZER "
+                                 + sWhere + " order by KUERZEL", r => new UserInfo()
             {
-                KUERZEL = BBSSql.Str(r, 0),
-                NAME = BBSSql.Str(r, 1),
-                EMAIL = BBSSql.Str(r, 2),
+                KUERZEL = Sql.Str(r, 0),
+                NAME = Sql.Str(r, 1),
+                EMAIL = Sql.Str(r, 2),
                 USE_WIN_ACC = Convert.ToInt32(r[3]),
                 REQUEST_PASS = Convert.ToInt32(r[4]),
-                WIN_KTO_NAME = BBSSql.Str(r, 5),
-                WIN_KTO_PASSWD = BBSSql.Str(r, 6),
+                WIN_KTO_NAME = Sql.Str(r, 5),
+                WIN_KTO_PASSWD = Sql.Str(r, 6),
                 INAKTIV = Convert.ToInt32(r[7]),
-                FIBUUSER = BBSSql.Str(r, 8)
-            }, "select KUERZEL, NAME, EMAIL, USE_WIN_ACC, REQUEST_PASS, WIN_KTO_NAME, WIN_KTO_PASSWD, INAKTIV, FIBUUSER from BENUTZER "
-               + sWhere + " order by KUERZEL", values);
+                FIBUUSER = Sql.Str(r, 8)
+            }, values);
         }
 
         /// <summary>
@@ -166,7 +126,7 @@ namespace UAManagement.BBS
         /// </summary>
         public static string GetNewUserId(OdbcConnection con)
         {
-            HashSet<string> used = new HashSet<string>(BBSSql.Read(con, r => BBSSql.Str(r, 0), "select KUERZEL from BENUTZER"), StringComparer.OrdinalIgnoreCase);
+            HashSet<string> used = new HashSet<string>(Sql.Read(con, "select KUERZEL from BENUTZER", r => Sql.Str(r, 0)), StringComparer.OrdinalIgnoreCase);
             for (int n = 1; ; n++)
             {
                 string sKuerzel = "U" + n.ToString("000");
@@ -179,10 +139,10 @@ namespace UAManagement.BBS
         {
             if (string.IsNullOrWhiteSpace(sKuerzel))
                 return new UserInfo() { NAME = sName, Error = new CManageError("Das Benutzerkürzel darf nicht leer sein.") };
-            if (BBSSql.Exists(con, "select 1 from BENUTZER where KUERZEL=?", sKuerzel))
+            if (Sql.Exists(con, "select 1 from BENUTZER where KUERZEL=?", sKuerzel))
                 return new UserInfo() { KUERZEL = sKuerzel, NAME = sName, Error = new CManageError(string.Format("Der Benutzer {0} existiert bereits.", sKuerzel)) };
 
-            BBSSql.Exec(con, "insert into BENUTZER (KUERZEL, NAME, PASSWORT) values (?, ?, ?)",
+            Sql.Execute(con, "insert into BENUTZER (KUERZEL, NAME, PASSWORT) values (?, ?, ?)",
                      sKuerzel, sName, new Blowfish(BLOWFISH_KEY).EncryptStr(sKuerzel, sPasswort));
             return GetById(sKuerzel, con);
         }
@@ -198,7 +158,7 @@ namespace UAManagement.BBS
         /// </summary>
         public static bool Update(ref UserInfo userInfo, OdbcConnection con)
         {
-            int nRows = BBSSql.Exec(con, "update BENUTZER set NAME=?, EMAIL=?, USE_WIN_ACC=?, REQUEST_PASS=?, WIN_KTO_NAME=?, WIN_KTO_PASSWD=?, INAKTIV=? where KUERZEL=?",
+            int nRows = Sql.Execute(con, "update BENUTZER set NAME=?, EMAIL=?, USE_WIN_ACC=?, REQUEST_PASS=?, WIN_KTO_NAME=?, WIN_KTO_PASSWD=?, INAKTIV=? where KUERZEL=?",
                                  userInfo.NAME, userInfo.EMAIL, userInfo.USE_WIN_ACC, userInfo.REQUEST_PASS,
                                  userInfo.WIN_KTO_NAME, userInfo.WIN_KTO_PASSWD, userInfo.INAKTIV, userInfo.KUERZEL);
             if (nRows == 0)
@@ -210,7 +170,7 @@ namespace UAManagement.BBS
 
         public static bool UpdatePwd(string sKuerzel, string sEncryptedPwd, OdbcConnection con)
         {
-            return BBSSql.Exec(con, "update BENUTZER set PASSWORT=? where KUERZEL=?", sEncryptedPwd, sKuerzel) > 0;
+            return Sql.Execute(con, "update BENUTZER set PASSWORT=? where KUERZEL=?", sEncryptedPwd, sKuerzel) > 0;
         }
 
         public static CManageError SetActive(string sKuerzel, OdbcConnection con)
@@ -225,7 +185,7 @@ namespace UAManagement.BBS
 
         private static CManageError SetInaktiv(string sKuerzel, int nInaktiv, OdbcConnection con)
         {
-            if (BBSSql.Exec(con, "update BENUTZER set INAKTIV=? where KUERZEL=?", nInaktiv, sKuerzel) == 0)
+            if (Sql.Execute(con, "update BENUTZER set INAKTIV=? where KUERZEL=?", nInaktiv, sKuerzel) == 0)
                 return new CManageError(string.Format("Der Benutzer {0} existiert nicht.", sKuerzel));
             return null;
         }
@@ -252,11 +212,11 @@ namespace UAManagement.BBS
         {
             try
             {
-                if (!BBSSql.Exists(con, "select 1 from BENUTZER where KUERZEL=?", sKuerzel))
+                if (!Sql.Exists(con, "select 1 from BENUTZER where KUERZEL=?", sKuerzel))
                     return new BoolResult(false, string.Format("Der Benutzer {0} existiert nicht.", sKuerzel));
 
-                if (!BBSSql.Exists(con, "select 1 from MANDANTENRECHTE where KUERZEL=? and MANDANT=? and KANZLEI=? and FIBU=?", sKuerzel, nMandNr, nKanzlei, nFibu))
-                    BBSSql.Exec(con, "insert into MANDANTENRECHTE (KUERZEL, MANDANT, KANZLEI, FIBU) values (?, ?, ?, ?)", sKuerzel, nMandNr, nKanzlei, nFibu);
+                if (!Sql.Exists(con, "select 1 from MANDANTENRECHTE where KUERZEL=? and MANDANT=? and KANZLEI=? and FIBU=?", sKuerzel, nMandNr, nKanzlei, nFibu))
+                    Sql.Execute(con, "insert into MANDANTENRECHTE (KUERZEL, MANDANT, KANZLEI, FIBU) values (?, ?, ?, ?)", sKuerzel, nMandNr, nKanzlei, nFibu);
                 return new BoolResult(true, null);
             }
             catch (Exception ex)
@@ -269,7 +229,7 @@ namespace UAManagement.BBS
         {
             try
             {
-                BBSSql.Exec(con, "delete from MANDANTENRECHTE where KUERZEL=? and MANDANT=? and KANZLEI=? and FIBU=?", sKuerzel, nMandNr, nKanzlei, nFibu);
+                Sql.Execute(con, "delete from MANDANTENRECHTE where KUERZEL=? and MANDANT=? and KANZLEI=? and FIBU=?", sKuerzel, nMandNr, nKanzlei, nFibu);
                 return new BoolResult(true, null);
             }
             catch (Exception ex)
@@ -296,14 +256,14 @@ namespace UAManagement.BBS
     {
         private static List<GruppenInfo> Read(OdbcConnection con, string sWhere, params object[] values)
         {
-            return BBSSql.Read(con, r => new GruppenInfo()
+            return Sql.Read(con, "select NAME, BESCHREIBUNG, TYP, INAKTIV, " + string.Join(", ", CGlobaleRechte.Columns) + " from GRUPPEN " + sWhere + " order by NAME", r => new GruppenInfo()
             {
-                NAME = BBSSql.Str(r, 0),
-                BESCHREIBUNG = BBSSql.Str(r, 1),
+                NAME = Sql.Str(r, 0),
+                BESCHREIBUNG = Sql.Str(r, 1),
                 TYP = (GroupTypes)Convert.ToInt32(r[2]),
                 INAKTIV = Convert.ToInt32(r[3]),
                 GlobaleRechte = CGlobaleRechte.Read(r, 4)
-            }, "select NAME, BESCHREIBUNG, TYP, INAKTIV, " + string.Join(", ", CGlobaleRechte.Columns) + " from GRUPPEN " + sWhere + " order by NAME", values);
+            }, values);
         }
 
         private static CManageError NotFound(string sGruppenName)
@@ -313,7 +273,7 @@ namespace UAManagement.BBS
 
         private static bool Exists(string sGruppenName, OdbcConnection con)
         {
-            return BBSSql.Exists(con, "select 1 from GRUPPEN where NAME=?", sGruppenName);
+            return Sql.Exists(con, "select 1 from GRUPPEN where NAME=?", sGruppenName);
         }
 
         /// <summary>
@@ -326,7 +286,7 @@ namespace UAManagement.BBS
 
             List<object> values = new List<object>() { sGruppenName, sBeschreibung, (int)groupType };
             values.AddRange(CGlobaleRechte.Flags(glbRechte ?? new GlobaleRechteInfo()));
-            BBSSql.Exec(con, "insert into GRUPPEN (NAME, BESCHREIBUNG, TYP, " + string.Join(", ", CGlobaleRechte.Columns) + ") values (?, ?, ?"
+            Sql.Execute(con, "insert into GRUPPEN (NAME, BESCHREIBUNG, TYP, " + string.Join(", ", CGlobaleRechte.Columns) + ") values (?, ?, ?"
                           + string.Concat(Enumerable.Repeat(", ?", CGlobaleRechte.Columns.Length)) + ")", values.ToArray());
             return GetByName(sGruppenName, con, false);
         }
@@ -335,29 +295,29 @@ namespace UAManagement.BBS
         {
             if (!Exists(sGruppenName, con))
                 return NotFound(sGruppenName);
-            if (!BBSSql.Exists(con, "select 1 from BENUTZER where KUERZEL=?", sKuerzel))
+            if (!Sql.Exists(con, "select 1 from BENUTZER where KUERZEL=?", sKuerzel))
                 return new CManageError(string.Format("Der Benutzer {0} existiert nicht.", sKuerzel));
 
             if (!IsUserInGroup(sKuerzel, sGruppenName, con).Result)
-                BBSSql.Exec(con, "insert into GRUPPEN_BENUTZER (GRUPPE, KUERZEL) values (?, ?)", sGruppenName, sKuerzel);
+                Sql.Execute(con, "insert into GRUPPEN_BENUTZER (GRUPPE, KUERZEL) values (?, ?)", sGruppenName, sKuerzel);
             return null;
         }
 
         public static CManageError RemoveUser(string sGruppenName, string sKuerzel, OdbcConnection con)
         {
-            if (BBSSql.Exec(con, "delete from GRUPPEN_BENUTZER where GRUPPE=? and KUERZEL=?", sGruppenName, sKuerzel) == 0)
+            if (Sql.Execute(con, "delete from GRUPPEN_BENUTZER where GRUPPE=? and KUERZEL=?", sGruppenName, sKuerzel) == 0)
                 return new CManageError(string.Format("Der Benutzer {0} ist nicht in der Gruppe {1}.", sKuerzel, sGruppenName));
             return null;
         }
 
         public static CManageError SetActive(string sGruppenName, OdbcConnection con)
         {
-            return BBSSql.Exec(con, "update GRUPPEN set INAKTIV=0 where NAME=?", sGruppenName) == 0 ? NotFound(sGruppenName) : null;
+            return Sql.Execute(con, "update GRUPPEN set INAKTIV=0 where NAME=?", sGruppenName) == 0 ? NotFound(sGruppenName) : null;
         }
 
         public static CManageError SetInaktiv(string sGruppenName, OdbcConnection con)
         {
-            return BBSSql.Exec(con, "update GRUPPEN set INAKTIV=1 where NAME=?", sGruppenName) == 0 ? NotFound(sGruppenName) : null;
+            return Sql.Execute(con, "update GRUPPEN set INAKTIV=1 where NAME=?", sGruppenName) == 0 ? NotFound(sGruppenName) : null;
         }
 
         public static GruppenInfos GetAll(OdbcConnection con)
@@ -378,7 +338,7 @@ namespace UAManagement.BBS
 
         public static BoolResult IsUserInGroup(string sKuerzel, string sGruppenName, OdbcConnection con)
         {
-            return new BoolResult(BBSSql.Exists(con, "select 1 from GRUPPEN_BENUTZER where GRUPPE=? and KUERZEL=?", sGruppenName, sKuerzel), null);
+            return new BoolResult(Sql.Exists(con, "select 1 from GRUPPEN_BENUTZER where GRUPPE=? and KUERZEL=?", sGruppenName, sKuerzel), null);
         }
 
         /// <summary>
@@ -427,7 +387,7 @@ namespace UAManagement.BBS
         public static CManageError UpdateGlobaleRechte(string sGruppenName, GlobaleRechteInfo info, OdbcConnection con)
         {
             List<object> values = new List<object>(Flags(info)) { sGruppenName };
-            if (BBSSql.Exec(con, "update GRUPPEN set " + string.Join(", ", Columns.Select(c => c + "=?")) + " where NAME=?", values.ToArray()) == 0)
+            if (Sql.Execute(con, "update GRUPPEN set " + string.Join(", ", Columns.Select(c => c + "=?")) + " where NAME=?", values.ToArray()) == 0)
                 return new CManageError(string.Format("Die Gruppe {0} existiert nicht.", sGruppenName));
             return null;
         }
@@ -437,15 +397,15 @@ namespace UAManagement.BBS
     {
         internal static List<RechtInfo> GetGruppenRechte(string sGruppenName, OdbcConnection con)
         {
-            return BBSSql.Read(con, r => new RechtInfo()
+            return Sql.Read(con, "select r.ARO, o.NAME, r.LESEN, r.SCHREIBEN, r.LOESCHEN from ORDNERRECHTE r inner join ORDNER o on o.ARO = r.ARO "
+                                 + "where r.GRUPPE=? and r.KUERZEL is null order by r.ARO", r => new RechtInfo()
             {
-                ARO = BBSSql.Str(r, 0),
-                ORDNERNAME = BBSSql.Str(r, 1),
+                ARO = Sql.Str(r, 0),
+                ORDNERNAME = Sql.Str(r, 1),
                 LESEN = Convert.ToInt32(r[2]) != 0,
                 SCHREIBEN = Convert.ToInt32(r[3]) != 0,
                 LOESCHEN = Convert.ToInt32(r[4]) != 0
-            }, "select r.ARO, o.NAME, r.LESEN, r.SCHREIBEN, r.LOESCHEN from ORDNERRECHTE r inner join ORDNER o on o.ARO = r.ARO "
-               + "where r.GRUPPE=? and r.KUERZEL is null order by r.ARO", sGruppenName);
+            }, sGruppenName);
         }
 
         private static object Flag(bool? bRecht)
@@ -459,17 +419,17 @@ namespace UAManagement.BBS
         /// </summary>
         public static RechteInfos UpdateGruppenRechte(string sGruppenName, string[] ordnerIds, bool? bSchreiben, bool? bLesen, bool? bLoeschen, OdbcConnection con)
         {
-            if (!BBSSql.Exists(con, "select 1 from GRUPPEN where NAME=?", sGruppenName))
+            if (!Sql.Exists(con, "select 1 from GRUPPEN where NAME=?", sGruppenName))
                 return new RechteInfos() { Error = new CManageError(string.Format("Die Gruppe {0} existiert nicht.", sGruppenName)) };
 
             foreach (string sAro in ordnerIds)
             {
-                if (!BBSSql.Exists(con, "select 1 from ORDNER where ARO=?", sAro))
+                if (!Sql.Exists(con, "select 1 from ORDNER where ARO=?", sAro))
                     return new RechteInfos() { Error = new CManageError(string.Format("Der Ordner {0} existiert nicht.", sAro)) };
 
-                if (!BBSSql.Exists(con, "select 1 from ORDNERRECHTE where ARO=? and GRUPPE=? and KUERZEL is null", sAro, sGruppenName))
-                    BBSSql.Exec(con, "insert into ORDNERRECHTE (ARO, GRUPPE) values (?, ?)", sAro, sGruppenName);
-                BBSSql.Exec(con, "update ORDNERRECHTE set LESEN=coalesce(cast(? as smallint), LESEN), SCHREIBEN=coalesce(cast(? as smallint), SCHREIBEN), "
+                if (!Sql.Exists(con, "select 1 from ORDNERRECHTE where ARO=? and GRUPPE=? and KUERZEL is null", sAro, sGruppenName))
+                    Sql.Execute(con, "insert into ORDNERRECHTE (ARO, GRUPPE) values (?, ?)", sAro, sGruppenName);
+                Sql.Execute(con, "update ORDNERRECHTE set LESEN=coalesce(cast(? as smallint), LESEN), SCHREIBEN=coalesce(cast(? as smallint), SCHREIBEN), "
                               + "LOESCHEN=coalesce(cast(? as smallint), LOESCHEN) where ARO=? and GRUPPE=? and KUERZEL is null",
                          Flag(bLesen), Flag(bSchreiben), Flag(bLoeschen), sAro, sGruppenName);
             }
@@ -486,9 +446,9 @@ namespace UAManagement.BBS
             try
             {
                 int nSchreiben = bSchreiben ? 1 : 0;
-                if (BBSSql.Exec(con, "update ORDNERRECHTE set LESEN=1, SCHREIBEN=greatest(SCHREIBEN, ?) where ARO=? and KUERZEL=? and GRUPPE is null",
+                if (Sql.Execute(con, "update ORDNERRECHTE set LESEN=1, SCHREIBEN=greatest(SCHREIBEN, ?) where ARO=? and KUERZEL=? and GRUPPE is null",
                              nSchreiben, ordner.Id, user.KUERZEL) == 0)
-                    BBSSql.Exec(con, "insert into ORDNERRECHTE (ARO, KUERZEL, LESEN, SCHREIBEN) values (?, ?, 1, ?)", ordner.Id, user.KUERZEL, nSchreiben);
+                    Sql.Execute(con, "insert into ORDNERRECHTE (ARO, KUERZEL, LESEN, SCHREIBEN) values (?, ?, 1, ?)", ordner.Id, user.KUERZEL, nSchreiben);
                 return true;
             }
             catch (Exception)

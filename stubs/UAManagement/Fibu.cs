@@ -67,10 +67,10 @@ namespace UAManagement.Fibu
             bool bToSU = SystemContextData.IsFlagSet(SystemContextData.AUTO_ADD_NEW_MANDANT_TO_SU, con);
             bool bKI = bToSU && SystemContextData.IsFlagSet(SystemContextData.AUTO_KI_FLAG_FOR_NEW_MANDANT_BY_SU, con);
 
-            Execute("insert into MANDANTEN (MANDANTENNR, KANZLEI, FIBU, BESCHR, KNE, KI_AKTIV) values (?, ?, ?, ?, ?, ?)", con,
-                    nMandNr, nGes, nFibu, $"Mandant {nMandNr}", nKNE, bKI ? 1 : 0);
+            Sql.Execute(con, "insert into MANDANTEN (MANDANTENNR, KANZLEI, FIBU, BESCHR, KNE, KI_AKTIV) values (?, ?, ?, ?, ?, ?)",
+                        nMandNr, nGes, nFibu, $"Mandant {nMandNr}", nKNE, bKI ? 1 : 0);
             if (bToSU)
-                Execute("insert into MANDANTENRECHTE (KUERZEL, MANDANT, KANZLEI, FIBU) values ('SU', ?, ?, ?)", con, nMandNr, nGes, nFibu);
+                Sql.Execute(con, "insert into MANDANTENRECHTE (KUERZEL, MANDANT, KANZLEI, FIBU) values ('SU', ?, ?, ?)", nMandNr, nGes, nFibu);
 
             return GetById(nMandNr, nGes, nFibu, con);
         }
@@ -83,9 +83,7 @@ namespace UAManagement.Fibu
         public static MandatBasisInfos GetAllBasisInfos(int nFibu, OdbcConnection con)
         {
             List<MandantInfo> mandanten = new List<MandantInfo>();
-            OdbcCommand cmd = new OdbcCommand("select MANDANTENNR, KANZLEI, BESCHR from MANDANTEN where FIBU=? order by MANDANTENNR, KANZLEI", con);
-            cmd.Parameters.AddWithValue("", nFibu);
-            using (OdbcDataReader reader = cmd.ExecuteReader())
+            using (OdbcDataReader reader = Sql.Command(con, "select MANDANTENNR, KANZLEI, BESCHR from MANDANTEN where FIBU=? order by MANDANTENNR, KANZLEI", nFibu).ExecuteReader())
             {
                 while (reader.Read())
                     mandanten.Add(new MandantInfo() { MANDANTENNR = reader.GetInt32(0), KANZLEI = reader.GetInt32(1), FIBU = nFibu, BESCHR = reader[2] as string });
@@ -99,13 +97,10 @@ namespace UAManagement.Fibu
         /// </summary>
         public static BoolResult IsInUse(int nMandNr, int nKanzlei, int nBetriebNr, OdbcConnection con)
         {
-            OdbcCommand cmd = new OdbcCommand("select (select count(*) from SYS_SUCHTAB where ARO like ?)"
-                                              + " + (select count(*) from LIEFERANTEN where MANDNR=? and KANZLEI=? and BETRIEBNR=?)", con);
-            cmd.Parameters.AddWithValue("", "MANDANTEN:" + nMandNr.ToString("00000000") + ":%");
-            cmd.Parameters.AddWithValue("", nMandNr);
-            cmd.Parameters.AddWithValue("", nKanzlei);
-            cmd.Parameters.AddWithValue("", nBetriebNr);
-            return new BoolResult(Convert.ToInt64(cmd.ExecuteScalar()) > 0);
+            object count = Sql.Scalar(con, "select (select count(*) from SYS_SUCHTAB where ARO like ?)"
+                                           + " + (select count(*) from LIEFERANTEN where MANDNR=? and KANZLEI=? and BETRIEBNR=?)",
+                                      "MANDANTEN:" + nMandNr.ToString("00000000") + ":%", nMandNr, nKanzlei, nBetriebNr);
+            return new BoolResult(Convert.ToInt64(count) > 0);
         }
 
         /// <summary>
@@ -113,10 +108,10 @@ namespace UAManagement.Fibu
         /// </summary>
         public static CManageError Delete(int nMandNr, int nKanzlei, int nFibu, OdbcConnection con)
         {
-            if (Execute("delete from MANDANTEN where MANDANTENNR=? and KANZLEI=? and FIBU=?", con, nMandNr, nKanzlei, nFibu) == 0)
+            if (Sql.Execute(con, "delete from MANDANTEN where MANDANTENNR=? and KANZLEI=? and FIBU=?", nMandNr, nKanzlei, nFibu) == 0)
                 return new CManageError($"Der Mandant {nMandNr} existiert nicht.");
 
-            Execute("delete from SYS_MAND_UDFELDER where MANDANT=? and KANZLEI=?", con, nMandNr, nKanzlei);
+            Sql.Execute(con, "delete from SYS_MAND_UDFELDER where MANDANT=? and KANZLEI=?", nMandNr, nKanzlei);
             return null;
         }
 
@@ -126,9 +121,9 @@ namespace UAManagement.Fibu
         /// </summary>
         public static bool Update(ref MandantInfo mandInfo, OdbcConnection con)
         {
-            int nRows = Execute("update MANDANTEN set BESCHR=?, STRASSE=?, PLZ=?, ORT=?, USTID=?, STEUERNR=? where MANDANTENNR=? and KANZLEI=? and FIBU=?", con,
-                                mandInfo.BESCHR, mandInfo.STRASSE, mandInfo.PLZ, mandInfo.ORT, mandInfo.USTID, mandInfo.STEUERNR,
-                                mandInfo.MANDANTENNR, mandInfo.KANZLEI, mandInfo.FIBU);
+            int nRows = Sql.Execute(con, "update MANDANTEN set BESCHR=?, STRASSE=?, PLZ=?, ORT=?, USTID=?, STEUERNR=? where MANDANTENNR=? and KANZLEI=? and FIBU=?",
+                                    mandInfo.BESCHR, mandInfo.STRASSE, mandInfo.PLZ, mandInfo.ORT, mandInfo.USTID, mandInfo.STEUERNR,
+                                    mandInfo.MANDANTENNR, mandInfo.KANZLEI, mandInfo.FIBU);
             if (nRows == 0)
                 return false;
 
@@ -141,9 +136,9 @@ namespace UAManagement.Fibu
         /// </summary>
         public static BoolResult SetKIEnabledForAllMandantsBySUUser(int nFibu, bool bEnable, string connStr)
         {
-            return OnOwnConnection(connStr, con => Execute("update MANDANTEN set KI_AKTIV=? where FIBU=? and exists (select 1 from MANDANTENRECHTE R"
-                                                           + " where R.KUERZEL='SU' and R.MANDANT=MANDANTEN.MANDANTENNR and R.KANZLEI=MANDANTEN.KANZLEI and R.FIBU=MANDANTEN.FIBU)",
-                                                           con, bEnable ? 1 : 0, nFibu));
+            return OnOwnConnection(connStr, con => Sql.Execute(con, "update MANDANTEN set KI_AKTIV=? where FIBU=? and exists (select 1 from MANDANTENRECHTE R"
+                                                               + " where R.KUERZEL='SU' and R.MANDANT=MANDANTEN.MANDANTENNR and R.KANZLEI=MANDANTEN.KANZLEI and R.FIBU=MANDANTEN.FIBU)",
+                                                               bEnable ? 1 : 0, nFibu));
         }
 
         /// <summary>
@@ -151,10 +146,10 @@ namespace UAManagement.Fibu
         /// </summary>
         public static BoolResult AddAllMandantsToSU(int nFibu, string connStr)
         {
-            return OnOwnConnection(connStr, con => Execute("insert into MANDANTENRECHTE (KUERZEL, MANDANT, KANZLEI, FIBU) select 'SU', M.MANDANTENNR, M.KANZLEI, M.FIBU"
-                                                           + " from MANDANTEN M where M.FIBU=? and not exists (select 1 from MANDANTENRECHTE R"
-                                                           + " where R.KUERZEL='SU' and R.MANDANT=M.MANDANTENNR and R.KANZLEI=M.KANZLEI and R.FIBU=M.FIBU)",
-                                                           con, nFibu));
+            return OnOwnConnection(connStr, con => Sql.Execute(con, "insert into MANDANTENRECHTE (KUERZEL, MANDANT, KANZLEI, FIBU) select 'SU', M.MANDANTENNR, M.KANZLEI, M.FIBU"
+                                                               + " from MANDANTEN M where M.FIBU=? and not exists (select 1 from MANDANTENRECHTE R"
+                                                               + " where R.KUERZEL='SU' and R.MANDANT=M.MANDANTENNR and R.KANZLEI=M.KANZLEI and R.FIBU=M.FIBU)",
+                                                               nFibu));
         }
 
         private static BoolResult OnOwnConnection(string connStr, Action<OdbcConnection> action)
@@ -174,21 +169,10 @@ namespace UAManagement.Fibu
             }
         }
 
-        private static int Execute(string sSql, OdbcConnection con, params object[] values)
-        {
-            OdbcCommand cmd = new OdbcCommand(sSql, con);
-            foreach (object value in values)
-                cmd.Parameters.AddWithValue("", value ?? DBNull.Value);
-            return cmd.ExecuteNonQuery();
-        }
-
         private static List<MandantInfo> Read(string sSql, OdbcConnection con, params object[] values)
         {
             List<MandantInfo> mandanten = new List<MandantInfo>();
-            OdbcCommand cmd = new OdbcCommand(sSql, con);
-            foreach (object value in values)
-                cmd.Parameters.AddWithValue("", value);
-            using (OdbcDataReader reader = cmd.ExecuteReader())
+            using (OdbcDataReader reader = Sql.Command(con, sSql, values).ExecuteReader())
             {
                 while (reader.Read())
                 {

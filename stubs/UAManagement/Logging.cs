@@ -1,5 +1,4 @@
 // Replacement for the product's database log (UAManagement.Logging).
-using System;
 using System.Data.Odbc;
 using Dralalio.Context;
 
@@ -28,14 +27,8 @@ namespace UAManagement.Logging
             using (OdbcConnection con = new OdbcConnection((sysContext ?? new CSystemContext()).Data.DBContext.ConnStrUD))
             {
                 con.Open();
-                OdbcCommand cmd = new OdbcCommand("insert into SYS_PROTOKOLL (TYP, PROT_ART, KUERZEL, BENUTZER, MELDUNG, DOCUID) values (?, ?, ?, ?, ?, ?)", con);
-                cmd.Parameters.AddWithValue("", type.ToString());
-                cmd.Parameters.AddWithValue("", protArt.ToString());
-                cmd.Parameters.AddWithValue("", (object)sKuerzel ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("", (object)sUserName ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("", (object)sMessage ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("", (object)sDocUID ?? DBNull.Value);
-                cmd.ExecuteNonQuery();
+                Sql.Execute(con, "insert into SYS_PROTOKOLL (TYP, PROT_ART, KUERZEL, BENUTZER, MELDUNG, DOCUID) values (?, ?, ?, ?, ?, ?)",
+                            type.ToString(), protArt.ToString(), sKuerzel, sUserName, sMessage, sDocUID);
             }
         }
     }

@@ -43,14 +43,8 @@ namespace UAManagement.Fibu
         /// </summary>
         public static PersonenKontoInfo GetById(int nMandNr, int nKanzlei, int nFibu, int nBetriebNr, long nKonto, int nKontoArt, OdbcConnection con, bool bMitKontenVorschlag)
         {
-            OdbcCommand cmd = new OdbcCommand("select BEZEICHNUNG, STRASSE, PLZ, ORT, U_ST_ID, STEUERNR, VORSCHLAG_KONTO, VORSCHLAG_KOST1, VORSCHLAG_KOST2, VORSCHLAG_BU"
-                + " from PERSONENKONTEN where MANDNR=? and KANZLEI=? and FIBU=? and BETRIEBNR=? and KONTO=? and KONTOART=?", con);
-            cmd.Parameters.AddWithValue("", nMandNr);
-            cmd.Parameters.AddWithValue("", nKanzlei);
-            cmd.Parameters.AddWithValue("", nFibu);
-            cmd.Parameters.AddWithValue("", nBetriebNr);
-            cmd.Parameters.AddWithValue("", nKonto);
-            cmd.Parameters.AddWithValue("", nKontoArt);
+            OdbcCommand cmd = Sql.Command(con, "select BEZEICHNUNG, STRASSE, PLZ, ORT, U_ST_ID, STEUERNR, VORSCHLAG_KONTO, VORSCHLAG_KOST1, VORSCHLAG_KOST2, VORSCHLAG_BU"
+                + " from PERSONENKONTEN where MANDNR=? and KANZLEI=? and FIBU=? and BETRIEBNR=? and KONTO=? and KONTOART=?", nMandNr, nKanzlei, nFibu, nBetriebNr, nKonto, nKontoArt);
             using (OdbcDataReader odr = cmd.ExecuteReader())
             {
                 if (!odr.Read())
