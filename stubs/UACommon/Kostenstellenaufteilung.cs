@@ -22,21 +22,13 @@ namespace Dralalio.UACommon.Kostenstellenaufteilung
         /// </summary>
         public static List<KostenstellenaufteilungInfo> GetByDocUID(string sDocUID, OdbcConnection con)
         {
-            List<KostenstellenaufteilungInfo> list = new List<KostenstellenaufteilungInfo>();
-            using (OdbcDataReader odr = Sql.Command(con, "select KOST1, KOST2, BETRAG from SYS_KOSTENSTELLENAUFTEILUNG where DOCUID=? order by ID", sDocUID).ExecuteReader())
+            return Sql.Read(con, "select KOST1, KOST2, BETRAG from SYS_KOSTENSTELLENAUFTEILUNG where DOCUID=? order by ID", odr => new KostenstellenaufteilungInfo()
             {
-                while (odr.Read())
-                {
-                    list.Add(new KostenstellenaufteilungInfo()
-                    {
-                        DOCUID = sDocUID,
-                        KOST1 = odr["KOST1"] as string,
-                        KOST2 = odr["KOST2"] as string,
-                        BETRAG = Convert.ToDouble(odr["BETRAG"])
-                    });
-                }
-            }
-            return list;
+                DOCUID = sDocUID,
+                KOST1 = odr["KOST1"] as string,
+                KOST2 = odr["KOST2"] as string,
+                BETRAG = Convert.ToDouble(odr["BETRAG"])
+            }, sDocUID);
         }
     }
 }

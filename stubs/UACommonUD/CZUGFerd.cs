@@ -111,26 +111,17 @@ namespace Dralalio.UACommonUD
                 };
             }
 
-            List<ZUGFeRDKontierungsInfo> rules = new List<ZUGFeRDKontierungsInfo>();
-            cmd = Sql.Command(con, "select STEUERART, STEUERKATEGORIE, MWST, GKONTO, KOST1, KOST2, SL_BU from SYS_ZUGFERD_KONTIERUNG"
-                + " where MANDNR=? and KANZLEI=? and BETRIEBNR=? and FIBU=? order by ID", nMandNr, nKanzlei, nBetriebNr, nFibu);
-            using (OdbcDataReader odr = cmd.ExecuteReader())
+            info.KontierungsVoschlaege = Sql.Read(con, "select STEUERART, STEUERKATEGORIE, MWST, GKONTO, KOST1, KOST2, SL_BU from SYS_ZUGFERD_KONTIERUNG"
+                + " where MANDNR=? and KANZLEI=? and BETRIEBNR=? and FIBU=? order by ID", odr => new ZUGFeRDKontierungsInfo()
             {
-                while (odr.Read())
-                {
-                    rules.Add(new ZUGFeRDKontierungsInfo()
-                    {
-                        STEUERART = odr["STEUERART"] as string,
-                        STEUERKATEGORIE = odr["STEUERKATEGORIE"] as string,
-                        MWST = odr["MWST"] as string ?? "",
-                        GKONTO = Convert.ToInt64(odr["GKONTO"]),
-                        KOST1 = odr["KOST1"] as string,
-                        KOST2 = odr["KOST2"] as string,
-                        SL_BU = odr["SL_BU"] as string
-                    });
-                }
-            }
-            info.KontierungsVoschlaege = rules.ToArray();
+                STEUERART = odr["STEUERART"] as string,
+                STEUERKATEGORIE = odr["STEUERKATEGORIE"] as string,
+                MWST = odr["MWST"] as string ?? "",
+                GKONTO = Convert.ToInt64(odr["GKONTO"]),
+                KOST1 = odr["KOST1"] as string,
+                KOST2 = odr["KOST2"] as string,
+                SL_BU = odr["SL_BU"] as string
+            }, nMandNr, nKanzlei, nBetriebNr, nFibu).ToArray();
             return info;
         }
 

@@ -179,34 +179,19 @@ namespace UAManagement.Archiv
 
         private static List<ArchivInfo> ReadAll(string sWhere, OdbcConnection con, params object[] aWerte)
         {
-            List<ArchivInfo> oArchive = new List<ArchivInfo>();
-            using (OdbcDataReader reader = Sql.Command(con, "select ARO, NAME, BESCHREIBUNG, ANLAGEDATUM from ARCHIVE " + sWhere + " order by ARO", aWerte).ExecuteReader())
+            return Sql.Read(con, "select ARO, NAME, BESCHREIBUNG, ANLAGEDATUM from ARCHIVE " + sWhere + " order by ARO", reader => new ArchivInfo
             {
-                while (reader.Read())
-                {
-                    oArchive.Add(new ArchivInfo
-                    {
-                        ARO = reader.GetString(0),
-                        NAME = reader.GetString(1),
-                        BESCHREIBUNG = reader.IsDBNull(2) ? null : reader.GetString(2),
-                        ANLAGEDATUM = reader.GetDateTime(3)
-                    });
-                }
-            }
-
-            return oArchive;
+                ARO = reader.GetString(0),
+                NAME = reader.GetString(1),
+                BESCHREIBUNG = Sql.Str(reader, 2),
+                ANLAGEDATUM = reader.GetDateTime(3)
+            }, aWerte);
         }
 
         private static void ReadRegale(ArchivInfo oArchiv, bool bMitOrdnern, OdbcConnection con)
         {
-            oArchiv.Regale = new List<RegalInfo>();
-            using (OdbcDataReader reader = Sql.Command(con, "select REGAL, NAME from REGALE where ANAME=? order by REGAL", oArchiv.ARO).ExecuteReader())
-            {
-                while (reader.Read())
-                {
-                    oArchiv.Regale.Add(new RegalInfo { ArchivId = oArchiv.ARO, Id = reader.GetString(0), Name = reader.GetString(1) });
-                }
-            }
+            oArchiv.Regale = Sql.Read(con, "select REGAL, NAME from REGALE where ANAME=? order by REGAL",
+                                      reader => new RegalInfo { ArchivId = oArchiv.ARO, Id = reader.GetString(0), Name = reader.GetString(1) }, oArchiv.ARO);
 
             if (bMitOrdnern)
             {
@@ -384,17 +369,11 @@ namespace UAManagement.Archiv
                 oWerte.Insert(0, sARO);
             }
 
-            List<FolderTypeInfo> oTypen = new List<FolderTypeInfo>();
             using (OdbcConnection con = Sql.Open(connStr))
-            using (OdbcDataReader reader = Sql.Command(con, sSql, oWerte.ToArray()).ExecuteReader())
             {
-                while (reader.Read())
-                {
-                    oTypen.Add(new FolderTypeInfo { Id = reader.GetString(0), AllowDeleteRenameFolder = reader.GetInt16(1) == 0 });
-                }
+                return Sql.Read(con, sSql, reader => new FolderTypeInfo { Id = reader.GetString(0), AllowDeleteRenameFolder = reader.GetInt16(1) == 0 },
+                                oWerte.ToArray()).ToArray();
             }
-
-            return oTypen.ToArray();
         }
 
         /// <summary>
@@ -431,22 +410,13 @@ namespace UAManagement.Archiv
 
         internal static List<OrdnerInfo> ReadAll(string sWhere, OdbcConnection con, params object[] aWerte)
         {
-            List<OrdnerInfo> oOrdner = new List<OrdnerInfo>();
-            using (OdbcDataReader reader = Sql.Command(con, "select ARO, ANAME, NAME, split_part(ARO, ':', 2) from ORDNER where " + sWhere + " order by ARO", aWerte).ExecuteReader())
+            return Sql.Read(con, "select ARO, ANAME, NAME, split_part(ARO, ':', 2) from ORDNER where " + sWhere + " order by ARO", reader => new OrdnerInfo
             {
-                while (reader.Read())
-                {
-                    oOrdner.Add(new OrdnerInfo
-                    {
-                        Id = reader.GetString(0),
-                        ArchivId = reader.GetString(1),
-                        Name = reader.IsDBNull(2) ? null : reader.GetString(2),
-                        RegalId = reader.GetString(3)
-                    });
-                }
-            }
-
-            return oOrdner;
+                Id = reader.GetString(0),
+                ArchivId = reader.GetString(1),
+                Name = Sql.Str(reader, 2),
+                RegalId = reader.GetString(3)
+            }, aWerte);
         }
     }
 

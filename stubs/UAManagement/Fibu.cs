@@ -82,12 +82,8 @@ namespace UAManagement.Fibu
 
         public static MandatBasisInfos GetAllBasisInfos(int nFibu, OdbcConnection con)
         {
-            List<MandantInfo> mandanten = new List<MandantInfo>();
-            using (OdbcDataReader reader = Sql.Command(con, "select MANDANTENNR, KANZLEI, BESCHR from MANDANTEN where FIBU=? order by MANDANTENNR, KANZLEI", nFibu).ExecuteReader())
-            {
-                while (reader.Read())
-                    mandanten.Add(new MandantInfo() { MANDANTENNR = reader.GetInt32(0), KANZLEI = reader.GetInt32(1), FIBU = nFibu, BESCHR = reader[2] as string });
-            }
+            List<MandantInfo> mandanten = Sql.Read(con, "select MANDANTENNR, KANZLEI, BESCHR from MANDANTEN where FIBU=? order by MANDANTENNR, KANZLEI",
+                reader => new MandantInfo() { MANDANTENNR = reader.GetInt32(0), KANZLEI = reader.GetInt32(1), FIBU = nFibu, BESCHR = reader[2] as string }, nFibu);
             return new MandatBasisInfos() { Result = mandanten };
         }
 
@@ -171,28 +167,20 @@ namespace UAManagement.Fibu
 
         private static List<MandantInfo> Read(string sSql, OdbcConnection con, params object[] values)
         {
-            List<MandantInfo> mandanten = new List<MandantInfo>();
-            using (OdbcDataReader reader = Sql.Command(con, sSql, values).ExecuteReader())
+            return Sql.Read(con, sSql, reader => new MandantInfo()
             {
-                while (reader.Read())
-                {
-                    mandanten.Add(new MandantInfo()
-                    {
-                        MANDANTENNR = reader.GetInt32(0),
-                        KANZLEI = reader.GetInt32(1),
-                        FIBU = reader.GetInt32(2),
-                        BESCHR = reader[3] as string,
-                        STRASSE = reader[4] as string,
-                        PLZ = reader[5] as string,
-                        ORT = reader[6] as string,
-                        USTID = reader[7] as string,
-                        STEUERNR = reader[8] as string,
-                        KNE = reader.GetInt32(9),
-                        KI_AKTIV = reader.GetInt16(10)
-                    });
-                }
-            }
-            return mandanten;
+                MANDANTENNR = reader.GetInt32(0),
+                KANZLEI = reader.GetInt32(1),
+                FIBU = reader.GetInt32(2),
+                BESCHR = reader[3] as string,
+                STRASSE = reader[4] as string,
+                PLZ = reader[5] as string,
+                ORT = reader[6] as string,
+                USTID = reader[7] as string,
+                STEUERNR = reader[8] as string,
+                KNE = reader.GetInt32(9),
+                KI_AKTIV = reader.GetInt16(10)
+            }, values);
         }
     }
 }
