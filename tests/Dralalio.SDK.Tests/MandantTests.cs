@@ -1,27 +1,19 @@
 using System;
 using System.Data.Odbc;
 using System.Linq;
-using System.Reflection;
 using Dralalio.Context;
 using Dralalio.SDK.BBS;
 using Dralalio.SDK.Fibu;
 using UAManagement;
 using UAManagement.Fibu;
 using Xunit;
+using static Dralalio.SDK.Tests.SdkObjects;
 using R = Dralalio.SDK.Fibu.SDKMandant.SDKMandantResults;
 
 namespace Dralalio.SDK.Tests
 {
     public class MandantTests
     {
-        private static T Open<T>(FIBU fibu) where T : UASDKStammBase
-        {
-            T sdkObject = SdkObjects.Open<T>();
-            ((CSystemContext)typeof(UASDKStammBase).GetField("_sysContext", BindingFlags.NonPublic | BindingFlags.Instance)
-                                                   .GetValue(sdkObject)).Data.Fibu = fibu;
-            return sdkObject;
-        }
-
         private static long Scalar(string sSql, params object[] values)
         {
             using (OdbcConnection con = new OdbcConnection(new CSystemContext().Data.DBContext.ConnStrUD))

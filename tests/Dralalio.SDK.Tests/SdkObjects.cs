@@ -14,17 +14,22 @@ namespace Dralalio.SDK.Tests
     /// </summary>
     internal static class SdkObjects
     {
-        public static T Create<T>() where T : UASDKStammBase
+        public static T Create<T>(FIBU fibu = FIBU.Keine) where T : UASDKStammBase
         {
             T sdkObject = (T)FormatterServices.GetUninitializedObject(typeof(T));
+            CSystemContext sysContext = new CSystemContext(false);
+            sysContext.Data.Fibu = fibu;
             typeof(UASDKStammBase).GetField("_sysContext", BindingFlags.NonPublic | BindingFlags.Instance)
-                                  .SetValue(sdkObject, new CSystemContext(false));
+                                  .SetValue(sdkObject, sysContext);
             return sdkObject;
         }
 
-        public static T Open<T>() where T : UASDKStammBase
+        /// <summary>
+        /// An opened SDK object whose system context has the given Fibu.
+        /// </summary>
+        public static T Open<T>(FIBU fibu = FIBU.Keine) where T : UASDKStammBase
         {
-            T sdkObject = Create<T>();
+            T sdkObject = Create<T>(fibu);
             Assert.True(sdkObject.Open());
             return sdkObject;
         }
