@@ -240,7 +240,8 @@ namespace UAManagement.BBS
 
         public static UserInfos GetByMandant(MandantInfo fullMandInfo, OdbcConnection con)
         {
-            return new UserInfos() { Result = Read(con, "where KUERZEL in (select KUERZEL from MANDANTENRECHTE where MANDANT=?)", fullMandInfo.MANDANTENNR) };
+            return new UserInfos() { Result = Read(con, "where KUERZEL in (select KUERZEL from MANDANTENRECHTE where MANDANT=? and KANZLEI=? and FIBU=?)",
+                                                 fullMandInfo.MANDANTENNR, fullMandInfo.KANZLEI, fullMandInfo.FIBU) };
         }
 
         /// <summary>

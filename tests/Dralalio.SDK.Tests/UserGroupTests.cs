@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using common_cs;
 using Dralalio.Context;
 using Dralalio.SDK.BBS;
+using Dralalio.SDK.Fibu;
 using UAManagement.Archiv;
 using UAManagement.BBS;
 using UAManagement.Fibu;
@@ -153,13 +154,21 @@ namespace Dralalio.SDK.Tests
         }
 
         [Fact]
-        public void GetByMandantListsTheUsersAddedToTheClient()
+        public void GetByMandantListsOnlyTheUsersOfThatClient()
         {
             NewUser("UM1");
-            Assert.True(_users.AddMandant("UM1", 4401).Result);
-            Assert.True(_users.AddMandant("UM1", 4401).Result);
-            Assert.NotNull(_users.AddMandant("UNKNOWN", 4401).Error);
-            Assert.Equal(new[] { "UM1" }, Kuerzel(_users.GetByMandant(new MandantInfo() { MANDANTENNR = 4401 })));
+            NewUser("UM2");
+            MandantInfo wintares = SdkObjects.Open<SDKMandant>(FIBU.Wintares).Create(4401);
+            MandantInfo diamant = SdkObjects.Open<SDKMandant>(FIBU.Diamant).Create(4401);
+            SDKUser wintaresUsers = SdkObjects.Open<SDKUser>(FIBU.Wintares);
+            Assert.True(wintaresUsers.AddMandant("UM1", 4401).Result);
+            Assert.True(wintaresUsers.AddMandant("UM1", 4401).Result);
+            Assert.NotNull(wintaresUsers.AddMandant("UNKNOWN", 4401).Error);
+            Assert.True(SdkObjects.Open<SDKUser>(FIBU.Diamant).AddMandant("UM2", 4401).Result);
+            // SU is given every new client while the client settings say so.
+            string[] UsersOf(MandantInfo mandant) => Kuerzel(_users.GetByMandant(mandant)).Where(k => k != "SU").ToArray();
+            Assert.Equal(new[] { "UM1" }, UsersOf(wintares));
+            Assert.Equal(new[] { "UM2" }, UsersOf(diamant));
         }
 
         [Fact]
