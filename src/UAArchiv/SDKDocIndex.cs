@@ -722,11 +722,9 @@ namespace Dralalio.SDK.UAArchiv
                                                                                         gKontoIndexName = "G - Konto";
                                                                                     else
                                                                                         gKontoIndexName = "Gegenkonto";
-                                                                                    // Here the counter account is taken from KONTO of
-                                                                                    // the account itself, not from the proposal. It is
-                                                                                    // only set when the proposal has an account other
-                                                                                    // than 0.
-                                                                                    row.GKONTO = myKtoInfo.KONTO;
+                                                                                    // The counter account is taken from the proposal,
+                                                                                    // and only when it has an account other than 0.
+                                                                                    row.GKONTO = myKtoInfo.KontenVorschlag.KONTO;
                                                                                 }
                                                                                 if (!string.IsNullOrWhiteSpace(myKtoInfo.KontenVorschlag.KOST1))
                                                                                     row.KOST1 = myKtoInfo.KontenVorschlag.KOST1.ToString();
@@ -744,11 +742,11 @@ namespace Dralalio.SDK.UAArchiv
                                                                                 {
                                                                                     decimal kV_MWST = 0;
                                                                                     // A rate stored with a decimal comma is changed to a
-                                                                                    // dot and then parsed with the current culture. If
+                                                                                    // dot and then parsed culture-invariantly. If
                                                                                     // parsing fails, the rate stays 0 and only matches
                                                                                     // tax entries with 0%.
                                                                                     string kontierungsVMWSt = kontierungsVorschlag.MWST.Replace(",", ".");
-                                                                                    decimal.TryParse(kontierungsVMWSt, System.Globalization.NumberStyles.Any, _sysContext.Data.CurrentCultureInfo, out kV_MWST);
+                                                                                    decimal.TryParse(kontierungsVMWSt, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out kV_MWST);
                                                                                     // A rule applies when the tax type, the tax category
                                                                                     // and the rate all match. The first matching rule
                                                                                     // wins because of the break. Only the fields whose
@@ -1413,7 +1411,7 @@ namespace Dralalio.SDK.UAArchiv
                                                                                         gKontoIndexName = "G - Konto";
                                                                                     else
                                                                                         gKontoIndexName = "Gegenkonto";
-                                                                                    row.GKONTO = myKtoInfo.KONTO;
+                                                                                    row.GKONTO = myKtoInfo.KontenVorschlag.KONTO;
                                                                                 }
                                                                                 if (!string.IsNullOrWhiteSpace(myKtoInfo.KontenVorschlag.KOST1))
                                                                                     row.KOST1 = myKtoInfo.KontenVorschlag.KOST1.ToString();
@@ -1433,7 +1431,7 @@ namespace Dralalio.SDK.UAArchiv
                                                                                     // A decimal comma is changed to a dot before
                                                                                     // parsing. If parsing fails, the rate stays 0.
                                                                                     string kontierungsVMWSt = kontierungsVorschlag.MWST.Replace(",", ".");
-                                                                                    decimal.TryParse(kontierungsVMWSt, System.Globalization.NumberStyles.Any, _sysContext.Data.CurrentCultureInfo, out kV_MWST);
+                                                                                    decimal.TryParse(kontierungsVMWSt, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out kV_MWST);
                                                                                     // The tax type and the category are compared as the
                                                                                     // string names of their enum values. The first
                                                                                     // matching rule wins, and only fields whose USE flag
@@ -2038,7 +2036,7 @@ namespace Dralalio.SDK.UAArchiv
                                                                                         gKontoIndexName = "G - Konto";
                                                                                     else
                                                                                         gKontoIndexName = "Gegenkonto";
-                                                                                    row.GKONTO = myKtoInfo.KONTO;
+                                                                                    row.GKONTO = myKtoInfo.KontenVorschlag.KONTO;
                                                                                 }
                                                                                 if (!string.IsNullOrWhiteSpace(myKtoInfo.KontenVorschlag.KOST1))
                                                                                     row.KOST1 = myKtoInfo.KontenVorschlag.KOST1.ToString();
@@ -2058,7 +2056,7 @@ namespace Dralalio.SDK.UAArchiv
                                                                                     // A decimal comma is changed to a dot before
                                                                                     // parsing. If parsing fails, the rate stays 0.
                                                                                     string kontierungsVMWSt = kontierungsVorschlag.MWST.Replace(",", ".");
-                                                                                    decimal.TryParse(kontierungsVMWSt, System.Globalization.NumberStyles.Any, _sysContext.Data.CurrentCultureInfo, out kV_MWST);
+                                                                                    decimal.TryParse(kontierungsVMWSt, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out kV_MWST);
                                                                                     // The first rule whose type, category and rate all
                                                                                     // match wins. Only fields whose USE flag is set are
                                                                                     // overwritten.

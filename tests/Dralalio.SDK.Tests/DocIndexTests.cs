@@ -1,5 +1,6 @@
 using System;
 using System.Data.Odbc;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -35,7 +36,8 @@ namespace Dralalio.SDK.Tests
         /// <summary>
         /// A document index on the given Fibu, and supplier 70001 of the client, known by the given IBAN
         /// and VAT id (or by name only), with account 70001 (type 2) proposing counter account 3000,
-        /// cost centre K100 and BU 9, and ZUGFeRD rules booking 19% on 3400 and 7% on 3300.
+        /// cost centre K100 and BU 9, and a ZUGFeRD rule booking 19% (stored as "19,00") on 3400; the
+        /// system context's culture is German.
         /// </summary>
         private static SDKDocIndex Setup(int nMandNr, int nKanzlei, FIBU fibu, string sIban, string sUStId)
         {
@@ -46,13 +48,13 @@ namespace Dralalio.SDK.Tests
             Exec("insert into PERSONENKONTEN(MANDNR, KANZLEI, FIBU, BETRIEBNR, KONTOART, KONTO, BEZEICHNUNG, VORSCHLAG_KONTO, VORSCHLAG_KOST1, VORSCHLAG_BU)"
                  + " values (?,?,?,0,2,70001,'Muster Lieferant GmbH',3000,'K100',9)", nMandNr, nKanzlei, (int)fibu);
             Exec("insert into SYS_ZUGFERD_VORSCHLAG(MANDNR, KANZLEI, BETRIEBNR, FIBU, USE_GKONTO) values (?,?,0,?,1)", nMandNr, nKanzlei, (int)fibu);
-            foreach (string rate in new[] { "19", "7" })
-                Exec("insert into SYS_ZUGFERD_KONTIERUNG(MANDNR, KANZLEI, BETRIEBNR, FIBU, STEUERART, STEUERKATEGORIE, MWST, GKONTO, KOST1) values (?,?,0,?,'VAT','S',?,?,'X')",
-                     nMandNr, nKanzlei, (int)fibu, rate, rate == "19" ? 3400 : 3300);
+            Exec("insert into SYS_ZUGFERD_KONTIERUNG(MANDNR, KANZLEI, BETRIEBNR, FIBU, STEUERART, STEUERKATEGORIE, MWST, GKONTO, KOST1) values (?,?,0,?,'VAT','S','19,00',3400,'X')",
+                 nMandNr, nKanzlei, (int)fibu);
 
             SDKDocIndex doc = SdkObjects.OpenDocIndex();
             CSystemContext sysContext = (CSystemContext)typeof(UASDKStammBase).GetField("_sysContext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(doc);
             sysContext.Data.Fibu = fibu;
+            sysContext.Data.CurrentCultureInfo = new CultureInfo("de-DE");
             return doc;
         }
 
@@ -99,7 +101,7 @@ namespace Dralalio.SDK.Tests
             Assert.Equal(new[]
             {
                 Tuple.Create("Kopierpapier A4 (zzgl. 19% MwSt)", -100.0, 3400L, "K100/9"),
-                Tuple.Create("Fachbuch (zzgl. 7% MwSt)", -50.0, 3300L, "K100/9"),
+                Tuple.Create("Fachbuch (zzgl. 7% MwSt)", -50.0, 3000L, "K100/9"),
                 Tuple.Create(string.Format("Rabatt (zzgl. {0}% MwSt)", 19.00m), 10.0, 0L, "/"),
                 Tuple.Create("MwSt-Betrag " + 19.00m + "%", -17.1, 0L, "/"),
                 Tuple.Create("MwSt-Betrag " + 7.00m + "%", -3.5, 0L, "/")
