@@ -38,6 +38,7 @@ namespace Dralalio.SDK.BBS
                 if (string.IsNullOrWhiteSpace(sBenutzerKuerzel))
                 {
                     oUserInfo.Error = new CManageError("Fehler beim Ermitteln eines freien Benutzerkürzels.");
+                    return oUserInfo;
                 }
             }
             catch (Exception ex)
@@ -167,7 +168,7 @@ namespace Dralalio.SDK.BBS
                 UAManagement.Helpers.Blowfish oBlowfish = new UAManagement.Helpers.Blowfish("<BLOWFISH_KEY>");
                 string sEncPasswd = oBlowfish.EncryptStr(sKuerzel, sFibuPasswd);
 
-                System.Data.Odbc.OdbcCommand command = new System.Data.Odbc.OdbcCommand();
+                using System.Data.Odbc.OdbcCommand command = new System.Data.Odbc.OdbcCommand();
                 command.Connection = _odbcConnection;
                 command.CommandText = "update BENUTZER set FIBUUSER=?, FIBUPWD=? where KUERZEL=?";
                 command.Parameters.AddWithValue("", sFibuUser);

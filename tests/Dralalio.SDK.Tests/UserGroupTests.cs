@@ -339,6 +339,8 @@ namespace Dralalio.SDK.Tests
                 using (SDKGroup groups = SdkObjects.Open<SDKGroup>())
                 {
                     Assert.NotNull(users.GetAll().Error);
+                    Assert.NotNull(users.GetInGroup("G-Failing").Error);
+                    Assert.NotNull(users.GetNotInGroup("G-Failing").Error);
                     Assert.NotNull(groups.Create("G-Failing", null, null).Error);
                 }
             }
