@@ -206,7 +206,7 @@ namespace Dralalio.SDK.UAArchiv
                 throw new ArgumentException("Der Parameter bMitFeldern darf nicht true sein wenn der Parameter bMitRegalen auf false steht.");
             if (bMitRegalen && !bMitOrdnern && bMitFeldern)
                 throw new ArgumentException("Der Parameter bMitFeldern darf nicht true sein wenn der Parameter bMitOrdnern auf false steht.");
-            if (!bMitRegalen && bMitOrdnern && bMitFeldern)
+            if (!bMitRegalen && bMitOrdnern)
                 throw new ArgumentException("Der Parameter bMitOrdnern darf nicht true sein wenn der Parameter bMitRegalen auf false steht.");
 
             ThrowExceptionIfDatabaseClosed();

@@ -259,7 +259,7 @@ namespace Dralalio.SDK.UAArchiv
             // DocUID has to be set before the insert, because HEFT_ID and every split row take
             // their value from it.
             _udDocIndex.DocUID = sId;           
-            OdbcCommand insertData = new OdbcCommand("", con);
+            using OdbcCommand insertData = new OdbcCommand("", con);
             insertData.CommandText = "insert into SYS_ZUGFERD_XMLS(ID, XMLFILENAME, DATA, HEFT_ID) values (?,?,?,?)";
             insertData.Parameters.AddWithValue("", udid);
             insertData.Parameters.AddWithValue("", System.IO.Path.GetFileName(sZUGFerdXml));
@@ -285,9 +285,8 @@ namespace Dralalio.SDK.UAArchiv
                 return br;
             }
             
-            // Add throws if the ZUGFERDXML key is already in IndexFields. This can happen when the
-            // same instance is loaded twice.
-            IndexFields.Add("ZUGFERDXML", udid);
+            // A ZUGFERDXML value from an earlier import of the same document is replaced.
+            IndexFields["ZUGFERDXML"] = udid;
             string transName = "";
             if (!System.IO.File.Exists(sZUGFerdXml))
             {
@@ -582,7 +581,7 @@ namespace Dralalio.SDK.UAArchiv
                                             long nLieferantNr = CZUGFerd.TryGetKreditor(nMandNr, nKanzlei, nBetriebNr, IndexFields, ibans, eigeneUStID, con);
                                             if (nLieferantNr == -1 && IndexFields.ContainsKey("HEFTNAME") && !string.IsNullOrWhiteSpace(IndexFields["HEFTNAME"]))
                                             {
-                                                OdbcCommand cmd = new OdbcCommand("", con);
+                                                using OdbcCommand cmd = new OdbcCommand("", con);
                                                 // The name lookup groups by NR, so exactly one row
                                                 // with a count of 1 is expected. If several rows
                                                 // come back, only the first one is read. If NR
@@ -1292,7 +1291,7 @@ namespace Dralalio.SDK.UAArchiv
                                             long nLieferantNr = CZUGFerd.TryGetKreditor(nMandNr, nKanzlei, nBetriebNr, IndexFields, ibans, eigeneUStID, con);
                                             if (nLieferantNr == -1 && IndexFields.ContainsKey("HEFTNAME") && !string.IsNullOrWhiteSpace(IndexFields["HEFTNAME"]))
                                             {
-                                                OdbcCommand cmd = new OdbcCommand("", con);
+                                                using OdbcCommand cmd = new OdbcCommand("", con);
                                                 cmd.CommandText = string.Format("select COUNT(*) as anzahl, NR from LIEFERANTEN where MANDNR=? and BETRIEBNR=? and KANZLEI=? and BEZEICHNUNG=? GROUP BY NR");
                                                 cmd.Parameters.AddWithValue("", nMandNr);
                                                 cmd.Parameters.AddWithValue("", nBetriebNr);
@@ -1923,7 +1922,7 @@ namespace Dralalio.SDK.UAArchiv
                                             long nLieferantNr = CZUGFerd.TryGetKreditor(nMandNr, nKanzlei, nBetriebNr, IndexFields, ibans, eigeneUStID, con);
                                             if (nLieferantNr == -1 && IndexFields.ContainsKey("HEFTNAME") && !string.IsNullOrWhiteSpace(IndexFields["HEFTNAME"]))
                                             {
-                                                OdbcCommand cmd = new OdbcCommand("", con);
+                                                using OdbcCommand cmd = new OdbcCommand("", con);
                                                 cmd.CommandText = string.Format("select COUNT(*) as anzahl, NR from LIEFERANTEN where MANDNR=? and BETRIEBNR=? and KANZLEI=? and BEZEICHNUNG=? GROUP BY NR");
                                                 cmd.Parameters.AddWithValue("", nMandNr);
                                                 cmd.Parameters.AddWithValue("", nBetriebNr);

@@ -124,7 +124,7 @@ namespace Dralalio.SDK.UAArchiv
             OrdnerInfo oiInfo = Ordner.GetById(sID, _odbcConnection, true,true, true,false);
             if(oiInfo == null) return new CManageError($"Ordner ID: '{sID}' existiert nicht.");
 
-            OdbcCommand cmd = new OdbcCommand("select count(*) from SYS_SUCHTAB where ARO=?", _odbcConnection);
+            using OdbcCommand cmd = new OdbcCommand("select count(*) from SYS_SUCHTAB where ARO=?", _odbcConnection);
             cmd.Parameters.AddWithValue("", sID);
             object countRes = cmd.ExecuteScalar();
             if(!(countRes != null && int.TryParse(countRes.ToString(), out int count)) || count > 0)
