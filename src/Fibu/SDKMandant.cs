@@ -263,7 +263,7 @@ namespace Dralalio.SDK.Fibu
                 return new BoolResult(false, $"Fehler beim Löschen des Mandanten. Details: {mError.ErrorMsg}.");
 
             // löschen auch die Daten aus der folgende Tabellen
-            OdbcCommand cmdMandRech = new OdbcCommand("", _odbcConnection);
+            using OdbcCommand cmdMandRech = new OdbcCommand("", _odbcConnection);
             // Client rights, bank accounts and preferences are deleted only for KANZLEI 0 (and
             // BETRIEBNR 0 for bank accounts). This matches the 0 that Mandant.Delete and IsInUse
             // receive above.
@@ -273,7 +273,7 @@ namespace Dralalio.SDK.Fibu
             cmdMandRech.Parameters.AddWithValue("", (int)_sysContext.Data.Fibu);
             cmdMandRech.ExecuteNonQuery();
 
-            cmdMandRech = new OdbcCommand("", _odbcConnection);
+            cmdMandRech.Parameters.Clear();
             cmdMandRech.CommandText = "delete from MAND_BANKKONTEN where MANDNR=? and KANZLEI=? and BETRIEBNR=? and FIBU=?";
             cmdMandRech.Parameters.AddWithValue("", nMandNr);
             cmdMandRech.Parameters.AddWithValue("", 0);
@@ -281,7 +281,7 @@ namespace Dralalio.SDK.Fibu
             cmdMandRech.Parameters.AddWithValue("", (int)_sysContext.Data.Fibu);
             cmdMandRech.ExecuteNonQuery();
 
-            cmdMandRech = new OdbcCommand("", _odbcConnection);
+            cmdMandRech.Parameters.Clear();
             // SYS_MAND_PREF is filtered without FIBU, so this removes the client's preferences for
             // every Fibu, not just the current one.
             cmdMandRech.CommandText = "delete from SYS_MAND_PREF where MANDANT=? and KANZLEI=?";
@@ -531,12 +531,13 @@ namespace Dralalio.SDK.Fibu
             // flag is cleared. If the bulk step fails, the new-client flag is not touched.
             if (bEnable == true)
             {
+                if (_sysContext.Data.AutoAddNewMandantToSU_Enabled == false)
+                    return EnableAutoKIFlagForNewMandantBySU();
                 BoolResult retVal = AddKIFlagForAllMandantBySU();
                 if (retVal.Result == true)
                 {
-                    // The bulk flags are already set at this point. If this call then fails, for
-                    // example because automatic SU assignment is off, existing clients keep the AI
-                    // flag even though the result is not OK.
+                    // Automatic SU assignment was checked above, before the bulk step, so a
+                    // refused precondition leaves the existing clients' AI flags untouched.
                     return EnableAutoKIFlagForNewMandantBySU();
                 }
                 else
