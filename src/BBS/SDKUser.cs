@@ -254,7 +254,7 @@ namespace Dralalio.SDK.BBS
         /// <summary>
         /// Ermittelt alle Benutzer die im System registriert sind.
         /// </summary>
-        /// <returns>Liste von Benutzern oder null im Fehlerfall.</returns>
+        /// <returns>Liste von Benutzern; im Fehlerfall ist Error gesetzt.</returns>
         public UserInfos GetAll()
         {
             ThrowExceptionIfDatabaseClosed();
@@ -282,7 +282,7 @@ namespace Dralalio.SDK.BBS
         /// Ermittelt alle Benutzer die einer bestimmten Benutzergruppe zugewiesen sind.
         /// </summary>
         /// <param name="sGruppenName">Name der Benutzergruppe.</param>
-        /// <returns>Liste von Benutzern oder null im Fehlerfall</returns>
+        /// <returns>Liste von Benutzern; im Fehlerfall ist Error gesetzt.</returns>
         public UserInfos GetInGroup(string sGruppenName)
         {
             if (string.IsNullOrWhiteSpace(sGruppenName))
@@ -308,7 +308,7 @@ namespace Dralalio.SDK.BBS
         /// Ermittelt alle Benutzer die nicht einer bestimmten Benutzergruppe zugewiesen sind.
         /// </summary>
         /// <param name="sGruppenName">Name der Benutzergruppe</param>
-        /// <returns>Liste von Benutzern oder null im Fehlerfall</returns>
+        /// <returns>Liste von Benutzern; im Fehlerfall ist Error gesetzt.</returns>
         public UserInfos GetNotInGroup(string sGruppenName)
         {
             if (string.IsNullOrWhiteSpace(sGruppenName))
