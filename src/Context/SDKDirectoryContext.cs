@@ -103,8 +103,8 @@ namespace Dralalio.SDK.Context
                 // Any status other than UA_DIRS_STATUS_OK aborts construction with an exception
                 // that names the status. A constructed instance therefore always wraps a Dirs
                 // whose Initialize succeeded.
-                DirectoryContextStatus Error = _dirContext.Initialize(string.Empty);
-                if(((DirectoryContextStatus)Error) != DirectoryContextStatus.UA_DIRS_STATUS_OK) throw new Exception(string.Format("Fehler beim Initialisieren des DirectoryContextes. Details: {0}", Error.ToString()));
+                DirectoryContextStatus status = _dirContext.Initialize(string.Empty);
+                if(((DirectoryContextStatus)status) != DirectoryContextStatus.UA_DIRS_STATUS_OK) throw new Exception(string.Format("Fehler beim Initialisieren des DirectoryContextes. Details: {0}", status.ToString()));
             }
             catch(Exception) { throw; }
         }

@@ -134,10 +134,10 @@ namespace Dralalio.SDK.Fibu
                         mandInfo.Error = newMandFolder.Error;
                     }
 
-                    CManageError rRezult = MandFolderSync.CreateMandantenFolder(nMandNr, nGes, _sysContext.Data.Fibu, _sysContext.Data.DBContext.DbType, _odbcConnection);
-                    if (rRezult is not null)
+                    CManageError syncError = MandFolderSync.CreateMandantenFolder(nMandNr, nGes, _sysContext.Data.Fibu, _sysContext.Data.DBContext.DbType, _odbcConnection);
+                    if (syncError is not null)
                     {
-                        mandInfo.Error = rRezult;
+                        mandInfo.Error = syncError;
                     }
                     // The two contexts are only constructed and never used afterwards. Whatever
                     // field setup they do for the new client happens inside their constructors for

@@ -14,7 +14,7 @@ namespace Dralalio.SDK.Instance
     public class SDKUDInstance : SDKCapInstance<UDInstance>
     {
         #region Controls
-        SDKAnnDocViewer _UDDocViewer;
+        SDKAnnDocViewer _AnnDocViewer;
         SDKDocViewer _UADocViewer;
         SDKDocManager _DocManager;
         SDKUdDataUI _UdDataUI;
@@ -38,10 +38,10 @@ namespace Dralalio.SDK.Instance
         /// </summary>
         public SDKAnnDocViewer AnnDocViewer
         {
-            get { return _UDDocViewer; }
+            get { return _AnnDocViewer; }
             set
             {
-                _UDDocViewer = value;
+                _AnnDocViewer = value;
                 // hier uch dem Instanz-Object den Controller zuweisen (ist aber versteckt)
                 _Instance.UAAnnDocViewer = value.Ctrl;
             }

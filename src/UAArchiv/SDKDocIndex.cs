@@ -519,11 +519,11 @@ namespace Dralalio.SDK.UAArchiv
                                                 if (trType.ApplicableSupplyChainTradeSettlement.SpecifiedTradeSettlementMonetarySummation != null)
                                                     if (trType.ApplicableSupplyChainTradeSettlement.SpecifiedTradeSettlementMonetarySummation.GrandTotalAmount != null)
                                                     {
-                                                        string maNGUB = string.Empty;
+                                                        string bruttoIndexName = string.Empty;
                                                         if (_sysContext.Data.Fibu == FIBU.DATEV)
-                                                            maNGUB = "Brutto";
+                                                            bruttoIndexName = "Brutto";
                                                         else
-                                                            maNGUB = "Umsatz";
+                                                            bruttoIndexName = "Umsatz";
                                                         if (trType.ApplicableSupplyChainTradeSettlement.SpecifiedTradeSettlementMonetarySummation.GrandTotalAmount != null)
                                                         {
                                                             // The grand total goes into the index already
@@ -533,7 +533,7 @@ namespace Dralalio.SDK.UAArchiv
                                                             // apply the sign themselves. In each sum only the
                                                             // first array entry is used.
                                                             decimal grandAmount = trType.ApplicableSupplyChainTradeSettlement.SpecifiedTradeSettlementMonetarySummation.GrandTotalAmount[0].Value * SH_TOGGLE;
-                                                            IndexFields[maNGUB] = grandAmount.ToString();
+                                                            IndexFields[bruttoIndexName] = grandAmount.ToString();
                                                         }
                                                         if (trType.ApplicableSupplyChainTradeSettlement.SpecifiedTradeSettlementMonetarySummation.LineTotalAmount != null)
                                                         {
@@ -814,12 +814,12 @@ namespace Dralalio.SDK.UAArchiv
                             // reached on this path.
                             if (_udDocIndex.Sys_bu_SplitDataTable.Rows.Count == 1)
                             {
-                                string maNGK = "";
+                                string gKontoIndexName = "";
                                 if (_sysContext.Data.Fibu == FIBU.DATEV)
-                                    maNGK = "G - Konto";
+                                    gKontoIndexName = "G - Konto";
                                 else
-                                    maNGK = "Gegenkonto";
-                                IndexFields[maNGK] = _udDocIndex.Sys_bu_SplitDataTable[0].GKONTO.ToString();
+                                    gKontoIndexName = "Gegenkonto";
+                                IndexFields[gKontoIndexName] = _udDocIndex.Sys_bu_SplitDataTable[0].GKONTO.ToString();
                                 IndexFields["Kost 1"] = _udDocIndex.Sys_bu_SplitDataTable[0].KOST1.ToString();
                                 IndexFields["Kost 2"] = _udDocIndex.Sys_bu_SplitDataTable[0].KOST2.ToString();
                                 IndexFields["BU"] = _udDocIndex.Sys_bu_SplitDataTable[0].SL_BU.ToString();
@@ -1234,11 +1234,11 @@ namespace Dralalio.SDK.UAArchiv
                                                 if (trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation != null)
                                                     if (trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation.GrandTotalAmount != null)
                                                     {
-                                                        string maNGUB = string.Empty;
+                                                        string bruttoIndexName = string.Empty;
                                                         if (_sysContext.Data.Fibu == FIBU.DATEV)
-                                                            maNGUB = "Brutto";
+                                                            bruttoIndexName = "Brutto";
                                                         else
-                                                            maNGUB = "Umsatz";
+                                                            bruttoIndexName = "Umsatz";
                                                         if (trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation.GrandTotalAmount != null)
                                                         {
                                                             // The grand total is negated for the index. From
@@ -1247,7 +1247,7 @@ namespace Dralalio.SDK.UAArchiv
                                                             // only TaxBasisTotalAmount, TaxTotalAmount and
                                                             // GrandTotalAmount are arrays.
                                                             decimal grandAmount = trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation.GrandTotalAmount[0].Value * SH_TOGGLE;
-                                                            IndexFields[maNGUB] = grandAmount.ToString();
+                                                            IndexFields[bruttoIndexName] = grandAmount.ToString();
                                                         }
                                                         if (trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation.LineTotalAmount != null)
                                                         {
@@ -1494,12 +1494,12 @@ namespace Dralalio.SDK.UAArchiv
                             // emptied, the index is saved, and the method returns early.
                             if (_udDocIndex.Sys_bu_SplitDataTable.Rows.Count == 1)
                             {
-                                string maNGK = "";
+                                string gKontoIndexName = "";
                                 if (_sysContext.Data.Fibu == FIBU.DATEV)
-                                    maNGK = "G - Konto";
+                                    gKontoIndexName = "G - Konto";
                                 else
-                                    maNGK = "Gegenkonto";
-                                IndexFields[maNGK] = _udDocIndex.Sys_bu_SplitDataTable[0].GKONTO.ToString();
+                                    gKontoIndexName = "Gegenkonto";
+                                IndexFields[gKontoIndexName] = _udDocIndex.Sys_bu_SplitDataTable[0].GKONTO.ToString();
                                 IndexFields["Kost 1"] = _udDocIndex.Sys_bu_SplitDataTable[0].KOST1.ToString();
                                 IndexFields["Kost 2"] = _udDocIndex.Sys_bu_SplitDataTable[0].KOST2.ToString();
                                 IndexFields["BU"] = _udDocIndex.Sys_bu_SplitDataTable[0].SL_BU.ToString();
@@ -1867,18 +1867,18 @@ namespace Dralalio.SDK.UAArchiv
                                                 if (trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation != null)
                                                     if (trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation.GrandTotalAmount != null)
                                                     {
-                                                        string maNGUB = string.Empty;
+                                                        string bruttoIndexName = string.Empty;
                                                         if (_sysContext.Data.Fibu == FIBU.DATEV)
-                                                            maNGUB = "Brutto";
+                                                            bruttoIndexName = "Brutto";
                                                         else
-                                                            maNGUB = "Umsatz";
+                                                            bruttoIndexName = "Umsatz";
                                                         if (trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation.GrandTotalAmount != null)
                                                         {
                                                             // The grand total is negated for the index. Only
                                                             // TaxBasisTotalAmount, TaxTotalAmount and
                                                             // GrandTotalAmount are arrays.
                                                             decimal grandAmount = trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation.GrandTotalAmount[0].Value * SH_TOGGLE;
-                                                            IndexFields[maNGUB] = grandAmount.ToString();
+                                                            IndexFields[bruttoIndexName] = grandAmount.ToString();
                                                         }
                                                         if (trType.ApplicableHeaderTradeSettlement.SpecifiedTradeSettlementHeaderMonetarySummation.LineTotalAmount != null)
                                                         {
@@ -2116,12 +2116,12 @@ namespace Dralalio.SDK.UAArchiv
                             // saved, and the method returns early.
                             if (_udDocIndex.Sys_bu_SplitDataTable.Rows.Count == 1)
                             {
-                                string maNGK = "";
+                                string gKontoIndexName = "";
                                 if (_sysContext.Data.Fibu == FIBU.DATEV)
-                                    maNGK = "G - Konto";
+                                    gKontoIndexName = "G - Konto";
                                 else
-                                    maNGK = "Gegenkonto";
-                                IndexFields[maNGK] = _udDocIndex.Sys_bu_SplitDataTable[0].GKONTO.ToString();
+                                    gKontoIndexName = "Gegenkonto";
+                                IndexFields[gKontoIndexName] = _udDocIndex.Sys_bu_SplitDataTable[0].GKONTO.ToString();
                                 IndexFields["Kost 1"] = _udDocIndex.Sys_bu_SplitDataTable[0].KOST1.ToString();
                                 IndexFields["Kost 2"] = _udDocIndex.Sys_bu_SplitDataTable[0].KOST2.ToString();
                                 IndexFields["BU"] = _udDocIndex.Sys_bu_SplitDataTable[0].SL_BU.ToString();
@@ -2393,10 +2393,10 @@ namespace Dralalio.SDK.UAArchiv
         public Dralalio.UACommon.Kostenstellenaufteilung.KostenstellenaufteilungInfo[] GetKostenstellenaufteilung()
         {
             // An empty result is returned as null and not as an empty array.
-            List<Dralalio.UACommon.Kostenstellenaufteilung.KostenstellenaufteilungInfo> _list = Dralalio.UACommon.Kostenstellenaufteilung.Kostenstellenaufteilung.GetByDocUID
+            List<Dralalio.UACommon.Kostenstellenaufteilung.KostenstellenaufteilungInfo> aufteilungen = Dralalio.UACommon.Kostenstellenaufteilung.Kostenstellenaufteilung.GetByDocUID
                 (_udDocIndex.DocUID, _odbcConnection);
-            if (_list != null && _list.Count > 0)
-                return _list.ToArray();
+            if (aufteilungen != null && aufteilungen.Count > 0)
+                return aufteilungen.ToArray();
             else return null;
         }
 
