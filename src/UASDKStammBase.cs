@@ -54,7 +54,7 @@ namespace Dralalio.SDK
                 if (_odbcConnection.State != System.Data.ConnectionState.Open)
                     _odbcConnection.Open();
             }
-            catch (OdbcException E)
+            catch (OdbcException)
             {
                 return false;
             }

@@ -178,7 +178,7 @@ namespace Dralalio.SDK.BBS
                 if (command.ExecuteNonQuery() == 0)
                 {
                     oRetVal.Result = false;
-                    oRetVal.Error = new CManageError(string.Format("Es wurde kein Datensatz aktualisiert."));
+                    oRetVal.Error = new CManageError("Es wurde kein Datensatz aktualisiert.");
                 }
                 else
                 {

@@ -104,7 +104,7 @@ namespace Dralalio.SDK.Context
                 // that names the status. A constructed instance therefore always wraps a Dirs
                 // whose Initialize succeeded.
                 DirectoryContextStatus status = _dirContext.Initialize(string.Empty);
-                if(((DirectoryContextStatus)status) != DirectoryContextStatus.UA_DIRS_STATUS_OK) throw new Exception(string.Format("Fehler beim Initialisieren des DirectoryContextes. Details: {0}", status.ToString()));
+                if(status != DirectoryContextStatus.UA_DIRS_STATUS_OK) throw new Exception(string.Format("Fehler beim Initialisieren des DirectoryContextes. Details: {0}", status.ToString()));
             }
             catch(Exception) { throw; }
         }

@@ -97,7 +97,7 @@ namespace Dralalio.SDK.Instance
         public IUDInputMask InputMask
         {
             get { return _Instance.InputMask; }
-            set { _Instance.InputMask = value; ; }
+            set { _Instance.InputMask = value; }
         }
 
         public IUDJournal UDJournal

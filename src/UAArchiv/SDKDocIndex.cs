@@ -37,7 +37,7 @@ namespace Dralalio.SDK.UAArchiv
         {
             // The index is loaded right away with the given document ID.
             _udDocIndex = new UDDocIndex(_sysContext);
-            int cr = _udDocIndex.LoadFromDB(sDocUID);
+            _udDocIndex.LoadFromDB(sDocUID);
         }
 
 
@@ -586,7 +586,7 @@ namespace Dralalio.SDK.UAArchiv
                                                 // with a count of 1 is expected. If several rows
                                                 // come back, only the first one is read. If NR
                                                 // cannot be parsed, the result is reset to -1.
-                                                cmd.CommandText = string.Format("select COUNT(*) as anzahl, NR from LIEFERANTEN where MANDNR=? and BETRIEBNR=? and KANZLEI=? and BEZEICHNUNG=? GROUP BY NR");
+                                                cmd.CommandText = "select COUNT(*) as anzahl, NR from LIEFERANTEN where MANDNR=? and BETRIEBNR=? and KANZLEI=? and BEZEICHNUNG=? GROUP BY NR";
                                                 cmd.Parameters.AddWithValue("", nMandNr);
                                                 cmd.Parameters.AddWithValue("", nBetriebNr);
                                                 cmd.Parameters.AddWithValue("", nKanzlei);
@@ -960,7 +960,7 @@ namespace Dralalio.SDK.UAArchiv
                                     // labelled with the rate.
                                     if (tradeTax.AllowanceChargeBasisAmount != null)
                                     {
-                                        if (categoryTotalLineAllow == (decimal)0 && categoryTotalLineChrgs == (decimal)0
+                                        if (categoryTotalLineAllow == 0 && categoryTotalLineChrgs == 0
                                            && (tradeTax.AllowanceChargeBasisAmount[0].Value > 0))
                                         {
                                             decimal allowanceChargeBasisAmount = tradeTax.AllowanceChargeBasisAmount[0].Value;
@@ -1292,7 +1292,7 @@ namespace Dralalio.SDK.UAArchiv
                                             if (nLieferantNr == -1 && IndexFields.ContainsKey("HEFTNAME") && !string.IsNullOrWhiteSpace(IndexFields["HEFTNAME"]))
                                             {
                                                 using OdbcCommand cmd = new OdbcCommand("", con);
-                                                cmd.CommandText = string.Format("select COUNT(*) as anzahl, NR from LIEFERANTEN where MANDNR=? and BETRIEBNR=? and KANZLEI=? and BEZEICHNUNG=? GROUP BY NR");
+                                                cmd.CommandText = "select COUNT(*) as anzahl, NR from LIEFERANTEN where MANDNR=? and BETRIEBNR=? and KANZLEI=? and BEZEICHNUNG=? GROUP BY NR";
                                                 cmd.Parameters.AddWithValue("", nMandNr);
                                                 cmd.Parameters.AddWithValue("", nBetriebNr);
                                                 cmd.Parameters.AddWithValue("", nKanzlei);
@@ -1611,7 +1611,7 @@ namespace Dralalio.SDK.UAArchiv
                                     // positive.
                                     if (tradeTax.AllowanceChargeBasisAmount != null)
                                     {
-                                        if (categoryTotalLineAllow == (decimal)0 && categoryTotalLineChrgs == (decimal)0
+                                        if (categoryTotalLineAllow == 0 && categoryTotalLineChrgs == 0
                                            && (tradeTax.AllowanceChargeBasisAmount.Value > 0))
                                         {
                                             decimal allowanceChargeBasisAmount = tradeTax.AllowanceChargeBasisAmount.Value;
@@ -1923,7 +1923,7 @@ namespace Dralalio.SDK.UAArchiv
                                             if (nLieferantNr == -1 && IndexFields.ContainsKey("HEFTNAME") && !string.IsNullOrWhiteSpace(IndexFields["HEFTNAME"]))
                                             {
                                                 using OdbcCommand cmd = new OdbcCommand("", con);
-                                                cmd.CommandText = string.Format("select COUNT(*) as anzahl, NR from LIEFERANTEN where MANDNR=? and BETRIEBNR=? and KANZLEI=? and BEZEICHNUNG=? GROUP BY NR");
+                                                cmd.CommandText = "select COUNT(*) as anzahl, NR from LIEFERANTEN where MANDNR=? and BETRIEBNR=? and KANZLEI=? and BEZEICHNUNG=? GROUP BY NR";
                                                 cmd.Parameters.AddWithValue("", nMandNr);
                                                 cmd.Parameters.AddWithValue("", nBetriebNr);
                                                 cmd.Parameters.AddWithValue("", nKanzlei);
@@ -2230,7 +2230,7 @@ namespace Dralalio.SDK.UAArchiv
                                     // positive.
                                     if (tradeTax.AllowanceChargeBasisAmount != null)
                                     {
-                                        if (categoryTotalLineAllow == (decimal)0 && categoryTotalLineChrgs == (decimal)0
+                                        if (categoryTotalLineAllow == 0 && categoryTotalLineChrgs == 0
                                            && (tradeTax.AllowanceChargeBasisAmount.Value > 0))
                                         {
                                             decimal allowanceChargeBasisAmount = tradeTax.AllowanceChargeBasisAmount.Value;
