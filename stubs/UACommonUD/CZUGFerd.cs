@@ -40,9 +40,6 @@ namespace Dralalio.UACommonUD
 {
     public static class CZUGFerd
     {
-        private const string NsV1 = "urn:ferd:CrossIndustryDocument:invoice:1p0";
-        private const string NsV2 = "urn:un:unece:uncefact:data:standard:CrossIndustryInvoice:100";
-
         /// <summary>
         /// 1 for ZUGFeRD 1.0, 2 for ZUGFeRD 2.0, 3 for ZUGFeRD 2.1/2.2 (Factur-X or XRechnung
         /// guideline), -1 for any other root.
@@ -51,9 +48,9 @@ namespace Dralalio.UACommonUD
         {
             if (rootNode == null)
                 return -1;
-            if (rootNode.LocalName == "CrossIndustryDocument" && rootNode.NamespaceURI == NsV1)
+            if (rootNode.LocalName == "CrossIndustryDocument" && rootNode.NamespaceURI == ZUGFeRD_V1.XmlNs.Rsm)
                 return 1;
-            if (rootNode.LocalName != "CrossIndustryInvoice" || rootNode.NamespaceURI != NsV2)
+            if (rootNode.LocalName != "CrossIndustryInvoice" || rootNode.NamespaceURI != ZUGFeRD_V2.XmlNs.Rsm)
                 return -1;
 
             XmlNode guideline = rootNode.SelectSingleNode("*[local-name()='ExchangedDocumentContext']"
